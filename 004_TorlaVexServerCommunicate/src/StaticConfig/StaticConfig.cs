@@ -1,0 +1,7 @@
+namespace TorlaVex.ServerCommunicate.StaticConfig
+{
+    internal class StaticConfig
+    {
+
+    }
+}
