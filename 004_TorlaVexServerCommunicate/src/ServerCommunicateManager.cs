@@ -31,8 +31,8 @@ namespace TorlaVex.ServerCommunicate
         #endregion
 
         #region "API鉴权参数"
-        internal static string Lantanex_AUTH_PackageName = "";
-        internal static string Lantanex_AUTH_Salt = "";
+        internal static string Camory_AUTH_PackageName = "";
+        internal static string Camory_AUTH_Salt = "";
         #endregion
 
         #region "联想API"
@@ -123,8 +123,8 @@ namespace TorlaVex.ServerCommunicate
             // These values are written to static fields, so constructing a second manager
             // overwrites them for all instances.
             ALILogin_WebURL_Arg_APPID = alipayAppId;
-            Lantanex_AUTH_PackageName = appPackageName;
-            Lantanex_AUTH_Salt = appAuthSalt;
+            Camory_AUTH_PackageName = appPackageName;
+            Camory_AUTH_Salt = appAuthSalt;
             VersionCode = versionCode;
             MchId = evritraMchId;
             AppId = evritraAppId;
@@ -361,7 +361,7 @@ namespace TorlaVex.ServerCommunicate
                 userId = accountId,
                 token = token,
                 functionId = functionId,
-                packageName = Lantanex_AUTH_PackageName,
+                packageName = Camory_AUTH_PackageName,
                 partnerOrder = DateTime.Now.ToString("yyyyMMddHHmmssfff") + new Random().Next(1000, 9999).ToString(),
                 productName = title,
                 productDesc = title,
@@ -415,7 +415,7 @@ namespace TorlaVex.ServerCommunicate
                 userId = accountId,
                 token = "AAA",
                 functionId = functionId,
-                packageName = Lantanex_AUTH_PackageName,
+                packageName = Camory_AUTH_PackageName,
                 partnerOrder = DateTime.Now.ToString("yyyyMMddHHmmssfff") + new Random().Next(1000, 9999).ToString(),
                 productName = title,
                 productDesc = title,
@@ -485,7 +485,7 @@ namespace TorlaVex.ServerCommunicate
                     retModel.CheckPass = checkPass;
                     // The price is converted from yuan to fen. For example, 19.9 times 100 gives
                     // 1990 after truncation to int.
-                    retModel.Price = (int)(price * 100);
+                    retModel.Price = (int)((decimal)price * 100);
                     return retModel;
                 }
                 return null;
@@ -666,7 +666,7 @@ namespace TorlaVex.ServerCommunicate
                     // The WeChat check model exposes signParams as a dynamic object. The server's
                     // msg is written into it as sign, and the result is serialized to JSON and
                     // then to XML under an "xml" root element.
-                    dynamic signParams = checkModel["signParams"];
+                    dynamic signParams = ((IDictionary<string, object>)checkModel)["signParams"];
                     signParams.sign = result.Data.msg;
                     string signresult = JsonConvert.SerializeObject(signParams);
                     dynamic xmlroot = JsonConvert.DeserializeXNode(signresult, "xml");
@@ -684,7 +684,7 @@ namespace TorlaVex.ServerCommunicate
                     // For Alipay, the sign and the JSON-serialized biz_content are each
                     // percent-encoded before being joined into a key=value& query string. Keys
                     // whose value is null are left out of that string.
-                    var signParams = (IDictionary<string, object>)checkModel["signParams"];
+                    var signParams = (IDictionary<string, object>)((IDictionary<string, object>)checkModel)["signParams"];
                     signParams.Add("sign", Uri.EscapeDataString(result.Data.msg));
                     string values = JsonConvert.SerializeObject(signParams["biz_content"]);
                     signParams["biz_content"] = Uri.EscapeDataString(values);
@@ -828,7 +828,7 @@ namespace TorlaVex.ServerCommunicate
                 userId = accountId,
                 token = token,
                 functionId = functionId,
-                packageName = Lantanex_AUTH_PackageName,
+                packageName = Camory_AUTH_PackageName,
                 partnerOrder = orderNo,
                 productName = title,
                 productDesc = title,

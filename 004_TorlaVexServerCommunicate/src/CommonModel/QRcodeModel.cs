@@ -76,7 +76,7 @@ namespace TorlaVex.ServerCommunicate.CommonModel
             {
                 if (account == AccountCategory.WeChat)
                     QueryWcTradeStatusAsync(CheckPass);
-                else if (account == AccountCategory.Ali)
+                else if (account == AccountCategory.Alipay)
                     QueryAliTradeStatusAsync(CheckPass);
                 else if (account == AccountCategory.Evritra && payWithoutLogin)
                     QueryEvritraTradeStatusAsync(TradeNo);
