@@ -1,4 +1,4 @@
-using CommonLibrary.Enums;
+using TorlaVex.Common.Enums;
 using ZenveTor.MsgModels;
 using ZenveTor.Utils;
 using System;

@@ -1,8 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
 using RepairCore.Config;
 using Stubs;
 using TorlaVex.Common.Enums;
 using TorlaVex.ServerCommunicate;
+using ZenveTor;
+using ZenveTor.Utils;
 
 namespace Example
 {
@@ -31,6 +36,16 @@ namespace Example
                 var order = manager.PurchaseTorlavexAccount(account.Id, 99, "VIP 1 year", 12, DateTime.Now.ToString(), AccountCategory.WeChat);
                 order.UpdateStatusAsync().Wait();
                 Console.WriteLine($"WeChat order {order.TradeNo} ({order.QRcode}): {order.TradeStatus}");
+
+                // 006: a launch report and a page event, as the receiver gets them. Off Windows the
+                // device reader's first read (WMI) throws; later reads give an empty device.
+                ZenveTorManager.ExceptionAction = e => Console.WriteLine("Telemetry error: " + e.Message);
+                try { _ = LocalInfoReader.Instance; } catch (PlatformNotSupportedException) { }
+                ZenveTorManager.ReportAppLaunch("DllRepair", "1.0.9.3", DataServicesPlatform.QH360, 1700000000, 1700000100, false, new Dictionary<string, object>());
+                ZenveTorManager.ReportTracking("MainPage");
+                for (int i = 0; i < 200 && !server.TelemetryEvents.Any(e => (string)e["ep"]?["pageUrl"] == "MainPage"); i++) Thread.Sleep(100);
+                foreach (var received in server.TelemetryEvents.Where(e => (string)e["ep"]?["pageUrl"] != "Health"))
+                    Console.WriteLine($"Telemetry {received["en"]} from {received["a"]?["ad"]} ({received["c"]}): page {received["ep"]?["pageUrl"]}, serial {received["ep"]?["serialNo"]}");
             }
         }
     }

@@ -65,6 +65,7 @@ namespace Stubs
             "pay.appservice.example", "testpay.appservice.example", "appother.appservice.example",
             "test-appother.appservice.example", "publicaccount.appservice.example", "cloud-rest.lenovomm.com",
             "api.mch.weixin.qq.com", "openapi.alipay.com",
+            "warehouse.example",
         };
 
         private static readonly Redirect redirect = new Redirect();
@@ -84,6 +85,7 @@ namespace Stubs
             Port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             AddPayRoutes();
+            AddTelemetryRoutes();
             listener.Prefixes.Add($"http://127.0.0.1:{Port}/");
         }
 

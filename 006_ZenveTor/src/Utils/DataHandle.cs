@@ -104,7 +104,7 @@ namespace ZenveTor.Utils
         /// Copies public instance property values into a dictionary keyed by property name; when
         /// isIgnoreNull is true, null values are left out.
         /// </summary>
-        public static Dictionary<string, object> ObjectToMap(object obj, bool isIgnoreNull = false)
+        public static Dictionary<string, object> ObjectToMap(this object obj, bool isIgnoreNull = false)
         {
             Dictionary<string, object> dic = new Dictionary<string, object>();
             var props = obj.GetType().GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
@@ -128,7 +128,7 @@ namespace ZenveTor.Utils
         /// Renames known long keys to the short names at the same index, in place, so the two
         /// arrays must stay aligned.
         /// </summary>
-        public static void ChangeDicKey(Dictionary<string, object> orgDic)
+        public static void ChangeDicKey(this Dictionary<string, object> orgDic)
         {
             List<string> orgList = new List<string>();
             string[] oldKeys = { "UserID", "UserInfo", "AppInfo", "ChannelName", "DeviceInfo", "SessionID", "EventName", "EventTime", "EventParam", "GeoInfo" };
