@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using DLLRepairNoLogin;
 using RepairCore.Config;
 using Stubs;
+using TorlaVex.Account;
 using TorlaVex.Common.Enums;
 using TorlaVex.ServerCommunicate;
 using ZenveTor;
@@ -36,6 +38,16 @@ namespace Example
                 var order = manager.PurchaseTorlavexAccount(account.Id, 99, "VIP 1 year", 12, DateTime.Now.ToString(), AccountCategory.WeChat);
                 order.UpdateStatusAsync().Wait();
                 Console.WriteLine($"WeChat order {order.TradeNo} ({order.QRcode}): {order.TradeStatus}");
+
+                // 002 with 010: the no-login edition's device login and its VIP state
+                AccountManager.Instance.ServerCommunicate = manager;
+                AccountManager.Instance.DeviceId = "example-device";
+                AccountHelper.Instance.PackageChannel = DataServicesPlatform.QH360;
+                var deviceLogin = new ManualResetEventSlim();
+                AccountHelper.Instance.DeviceAccountChanged = a => deviceLogin.Set();
+                AccountHelper.Instance.LoginByDevice();
+                deviceLogin.Wait(10000);
+                Console.WriteLine($"Device login {AccountHelper.Instance.DeviceAccount.Id}: VIP {AccountHelper.Instance.DeviceAccount.IsVip}, edition VIP {AccountHelper.Instance.isVip}, expires {AccountHelper.Instance.VipExpired:yyyy-MM-dd}");
 
                 // 006: a launch report and a page event, as the receiver gets them. Off Windows the
                 // device reader's first read (WMI) throws; later reads give an empty device.
