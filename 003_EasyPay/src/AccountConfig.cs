@@ -122,7 +122,7 @@ namespace EasyPay
         /// <summary>
         /// 调用鉴权
         /// </summary>
-        public static string Lantanex_AUTH_PackageVersionCode = @"";
+        public static string Camory_AUTH_PackageVersionCode = @"";
         /// <summary>
         /// 调用鉴权
         /// </summary>

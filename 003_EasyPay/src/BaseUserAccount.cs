@@ -20,9 +20,9 @@ using EasyPay.Views;
 
 using HandyControl.Controls;
 using HandyControl.Tools.Extension;
-using HandyControl.Data;
 using GlobalConfig;
 using GalaSoft.MvvmLight.Messaging;
+using ZenveTor.Utils;
 
 namespace EasyPay
 {
@@ -33,7 +33,7 @@ namespace EasyPay
         /// </summary>
         public BaseUserAccount()
         {
-            CurrentPlatform = EnvironmentHelper.IsUWPEnvironment ? EasyPay.Enums.Platform.UWP : EasyPay.Enums.Platform.Win32;
+            CurrentPlatform = EnvironmentHelper.IsUWPEnvironment ? EasyPay.Enums.Platform.uwp : EasyPay.Enums.Platform.win32;
         }
 
 
@@ -357,7 +357,7 @@ namespace EasyPay
         /// </summary>
         public void ShowPurchaseView(bool isRightNowBuy = false, bool isShow618ActivityView = false)
         {
-            Dialog.Show<View.VipProductsWindow>(WindowKey).Initialize(new Action<ViewModel.VipProductsViewModel>((v) =>
+            Dialog.Show<View.VipProductsWindow>(WindowKey).Initialize(new Action<ViewModel.BuyVIPViewModel>((v) =>
              {
              })).GetResultAsync<bool>();
         }
@@ -369,7 +369,7 @@ namespace EasyPay
         {
             try
             {
-                await Dialog.Show<View.VipInfoTip>("MainWindow").Initialize(new Action<ViewModel.UserInfoViewModel>((v) =>
+                await Dialog.Show<View.VipInfoTip>("MainWindow").Initialize(new Action<ViewModel.DeviceUserInfoViewModel>((v) =>
                 {
 
                 })).GetResultAsync<bool>();

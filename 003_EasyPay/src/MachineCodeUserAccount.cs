@@ -19,9 +19,7 @@ using EasyPay.Views;
 
 using HandyControl.Controls;
 using HandyControl.Tools.Extension;
-using HandyControl.Data;
 using GlobalConfig;
-using CommonLibrary.Http;
 using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
 using EasyPay.ViewModel;

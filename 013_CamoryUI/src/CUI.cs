@@ -3,6 +3,12 @@ using System.Windows;
 
 namespace CamoryUI
 {
+    public enum CUIMessageBoxResult
+    {
+        Cancel,
+        Confirmation,
+    }
+
     /// <summary> 界面公共方法：UI 线程调用、消息框与语言字符串 </summary>
     public static class CUI
     {
@@ -25,6 +31,19 @@ namespace CamoryUI
         public static void ShowWarningMessageBox(string message)
         {
             CheckInvokeOnUI(() => MessageBox.Show(message, GetLang("L_Caption_Warning"), MessageBoxButton.OK, MessageBoxImage.Warning));
+        }
+
+        public static void ShowMessageBox(string message)
+        {
+            CheckInvokeOnUI(() => MessageBox.Show(message, GetLang("L_Caption_Notice"), MessageBoxButton.OK, MessageBoxImage.Information));
+        }
+
+        /// <summary> 确认框：确定为 Confirmation，否则为 Cancel </summary>
+        public static CUIMessageBoxResult ShowConfirmationMessageBox(string message)
+        {
+            MessageBoxResult result = MessageBoxResult.Cancel;
+            CheckInvokeOnUI(() => result = MessageBox.Show(message, GetLang("L_Caption_Notice"), MessageBoxButton.OKCancel, MessageBoxImage.Question));
+            return result == MessageBoxResult.OK ? CUIMessageBoxResult.Confirmation : CUIMessageBoxResult.Cancel;
         }
 
         /// <summary> 语言字符串：先找应用的资源，再找本库的 Lang/zh-CN.xaml；都没有时返回键本身 </summary>

@@ -49,6 +49,21 @@ namespace Example
                 deviceLogin.Wait(10000);
                 Console.WriteLine($"Device login {AccountHelper.Instance.DeviceAccount.Id}: VIP {AccountHelper.Instance.DeviceAccount.IsVip}, edition VIP {AccountHelper.Instance.isVip}, expires {AccountHelper.Instance.VipExpired:yyyy-MM-dd}");
 
+                // 003: the payment module: device-code login, the price list and a WeChat QR purchase
+                EasyPay.AccountConfig.Lantanex_AUTH_PackageName = "com.example.dllrepair";
+                EasyPay.AccountConfig.Lantanex_AUTH_Salt = server.Salt;
+                EasyPay.UserAccountHelper.ABNoLogin = "b";
+                EasyPay.UserAccountHelper.Initialize(DataServicesPlatform.QH360);
+                var payAccount = (EasyPay.NationUserAccount)EasyPay.UserAccountHelper.DefaultAccount;
+                payAccount.ThirdPartLoginAsync().Wait();
+                Console.WriteLine($"EasyPay device login {payAccount.User.ShowName}: {payAccount.CurrentLoginStatus}, VIP {payAccount.User.IsVIP}");
+                payAccount.GetAllPrivilegeItem().Wait();
+                foreach (var item in payAccount.Privileges)
+                    Console.WriteLine($"EasyPay price {item.Key} ({item.Title}): {item.Price} (was {item.OriginalPrice}), VIP type {item.VIPType}");
+                var payment = payAccount.CreatCodeStr(payAccount.Privileges[0], EasyPay.Enums.LoginType.Wechat).Result;
+                Console.WriteLine($"EasyPay order {payment.PurchaseOrder}: pay {payment.PayAmount} at {payment.SuccessMessage}, " +
+                    $"status {EasyPay.Utils.TradeHelper.QueryTradeStatusAsync(EasyPay.Enums.LoginType.Wechat, payment.PurchaseOrder, null).Result}");
+
                 // 006: a launch report and a page event, as the receiver gets them. Off Windows the
                 // device reader's first read (WMI) throws; later reads give an empty device.
                 ZenveTorManager.ExceptionAction = e => Console.WriteLine("Telemetry error: " + e.Message);

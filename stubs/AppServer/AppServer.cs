@@ -65,7 +65,8 @@ namespace Stubs
             "pay.appservice.example", "testpay.appservice.example", "appother.appservice.example",
             "test-appother.appservice.example", "publicaccount.appservice.example", "cloud-rest.lenovomm.com",
             "api.mch.weixin.qq.com", "openapi.alipay.com",
-            "warehouse.example",
+            "warehouse.example", "pay.vendor.example", "files.vendor.example", "scannerfeedback.vendor.example",
+            "config.example", "feedback.example",
         };
 
         private static readonly Redirect redirect = new Redirect();
@@ -155,7 +156,7 @@ namespace Stubs
             ServerResponse response;
             try
             {
-                response = routes.TryGetValue(request.Path, out var route) ? route(request) : ServerResponse.Error(404, "no such path");
+                response = routes.TryGetValue(request.Path, out var route) ? route(request) : StaticFile(request.Path);
             }
             catch (Exception ex)
             {
@@ -167,6 +168,15 @@ namespace Stubs
             context.Response.ContentLength64 = body.Length;
             context.Response.OutputStream.Write(body, 0, body.Length);
             context.Response.Close();
+        }
+
+        /// <summary> Files of the data folder's files/ (config files, coupon XML) by name. </summary>
+        private ServerResponse StaticFile(string path)
+        {
+            string file = Path.Combine(DataFolder, "files", Path.GetFileName(path));
+            if (!File.Exists(file)) return ServerResponse.Error(404, "no such path");
+            string type = file.EndsWith(".xml") ? "text/xml; charset=utf-8" : "application/json; charset=utf-8";
+            return new ServerResponse { ContentType = type, Body = File.ReadAllText(file) };
         }
 
         public static string Md5Upper(string text)

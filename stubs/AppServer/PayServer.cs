@@ -74,6 +74,8 @@ namespace Stubs
             routes["/cloud-intermodal-core/api/v1/pay/query/trade"] = EvritraQueryTrade;
             routes["/pay/orderquery"] = WeChatOrderQuery;
             routes["/gateway.do"] = AlipayGateway;
+            routes["/appPay/api/alipay/order/pageSign"] = AlipayPageSign;
+            routes["/appPay/api/user/info/theCancellation"] = Cancellation;
         }
 
         #region test calls
@@ -323,6 +325,24 @@ namespace Stubs
                 return ServerResponse.Error(401, "token or sign missing");
             string id = evritraIds.GetOrAdd(token, t => "lx" + Interlocked.Increment(ref counter));
             return ServerResponse.Json(new { message = "success", data = id });
+        }
+
+        /// <summary> The Alipay subscription page of a logged-in user: its address carries the agreed amounts. </summary>
+        private ServerResponse AlipayPageSign(ServerRequest request)
+        {
+            JObject body = request.Json;
+            if (AccountByToken((string)body["accessToken"]) == null) return ServerResponse.Json(new { succ = false, statusCode = 401, msg = "token invalid" });
+            string agreement = "SIGN" + Interlocked.Increment(ref counter);
+            return ServerResponse.Json(new { succ = true, statusCode = 200, data = $"https://openapi.alipay.com/gateway.do?agreement_no={agreement}&first={body["firstTimePrice"]}&single={body["singleAmount"]}&period={body["period"]}" });
+        }
+
+        /// <summary> Closes the account of the token: it is removed. </summary>
+        private ServerResponse Cancellation(ServerRequest request)
+        {
+            ServerAccount account = AccountByToken((string)request.Json["accessToken"]);
+            if (account == null) return ServerResponse.Json(new { succ = false, statusCode = 401, msg = "token invalid" });
+            Accounts.TryRemove(account.LoginPlatform + ":" + account.LoginId, out _);
+            return ServerResponse.Json(new { succ = true, statusCode = 200, msg = "ok" });
         }
 
         private ServerResponse EvritraQueryTrade(ServerRequest request)

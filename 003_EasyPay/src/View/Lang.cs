@@ -50,7 +50,7 @@ namespace EasyPay.View
             {
                 // Each line is "key,text". Only the text before the second comma is kept: "a,b,c"
                 // gives key "a" and text "b".
-                StreamResourceInfo s = System.Windows.Application.GetResourceStream(new Uri($"Resources/Globalization/{name}.txt", UriKind.Relative));
+                StreamResourceInfo s = System.Windows.Application.GetResourceStream(new Uri($"/EasyPay;component/Resources/Globalization/{name}.txt", UriKind.Relative));
                 // Once this is set, any later failure, such as a duplicate key, still returns true
                 // with the entries read so far.
                 regionDict = new Dictionary<string, string>();

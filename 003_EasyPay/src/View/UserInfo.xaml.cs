@@ -14,7 +14,7 @@ namespace EasyPay.View
         {
             InitializeComponent();
 
-            this.DataContext = new UserInfoViewModel();
+            this.DataContext = new DeviceUserInfoViewModel();
 
             if (UserAccountHelper.CurrentPlatform == DataServicesPlatform.AWSChina)
             {

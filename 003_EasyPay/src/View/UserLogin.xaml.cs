@@ -27,7 +27,7 @@ namespace EasyPay.View
                 // opens.
                 if (grid!= null && grid.DataContext != null)
                 {
-                    var viewModel = grid.DataContext as UserInfoViewModel;
+                    var viewModel = grid.DataContext as DeviceUserInfoViewModel;
                     viewModel?.CloseAction?.Invoke();
                 }
             }

@@ -18,7 +18,7 @@ namespace EasyPay.View
         {
             InitializeComponent();
 
-            this.DataContext = new UserBuyVipViewModel();
+            this.DataContext = new BuyVIPViewModel();
 
             // Clears IsHasShowVip whenever this control leaves the visual tree.
             this.Unloaded += UserControlUnloaded;
@@ -41,7 +41,7 @@ namespace EasyPay.View
 
         private void InitData()
         {
-            var data = (UserBuyVipViewModel)this.DataContext;
+            var data = (BuyVIPViewModel)this.DataContext;
         }
 
         private void couponsListbox_MouseWheel(object sender, MouseWheelEventArgs e)

@@ -5,8 +5,6 @@ using HandyControl.Tools.Extension;
 using System;
 using System.Security;
 using System.Windows;
-using print_sdk;
-using EasyPay.Unility;
 using RestSharp;
 using EasyPay.JsonModel;
 using Newtonsoft.Json;
@@ -41,7 +39,7 @@ namespace EasyPay.ViewModel
                 // equals the localized phrase. Case and spaces count, so editing the language
                 // resource changes what users must type.
                 Set(nameof(InputContent), ref inputContent, value);
-                if (value == LanguageHelper.GetValue("AccountCancellationContent14"))
+                if (value == new EasyPay.View.Lang("AccountCancellationContent14").ProvideValue())
                 {
                     BtnDoCancellationIsEnabled = true;
                 }
@@ -80,7 +78,7 @@ namespace EasyPay.ViewModel
         private void Cancellation()
         {
             NationUserAccount camoryUserAccount = UserAccountHelper.DefaultAccount as NationUserAccount;
-            if (camoryUserAccount != null && inputContent == LanguageHelper.GetValue("AccountCancellationContent14")) 
+            if (camoryUserAccount != null && inputContent == new EasyPay.View.Lang("AccountCancellationContent14").ProvideValue()) 
             {
                 try
                 {

@@ -1,9 +1,5 @@
-using CommonLibrary.Enums;
-using CommonLibrary.Tools;
-using EasyPay.Cache;
 using EasyPay.Model;
 using EasyPay.Utils;
-using EasyPay.ViewModel.Payment;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using HandyControl.Controls;
@@ -11,25 +7,11 @@ using HandyControl.Tools.Extension;
 using System;
 using System.Linq;
 using System.Windows;
-using TorlaVex.Common.Helper;
 using GalaSoft.MvvmLight.Messaging;
 using TorlaVex.Common.Enums;
-using TorlaVex.Common.Utility;
-using EasyPay.Converter;
-using CommonLibrary.Common;
-using TorlaVex.Common.DataServices;
-using TorlaVex.Common.ViewModels;
 using TorlaVex.Common;
 using EasyPay.View;
 using EasyPay.Enums;
-using TorlaVex.Account.Views;
-using TorlaVex.Common.DataServices.VO;
-using EasyPay.Service;
-using TorlaVex.Payment.DataService.VO.Product.Productck;
-using TorlaVex.Common.DataServices.VO.UserInfo;
-using TorlaVex.Account.Config;
-using TorlaVex.Account.Entities;
-using TorlaVex.Payment.DataService.VO.Coupon;
 
 namespace EasyPay.ViewModel
 {
@@ -140,7 +122,7 @@ namespace EasyPay.ViewModel
         {
             get
             {
-                return GetPrivilegeStatus == PrivilegeStatus.GetPriveleging || UserLoginStatus == LoginStatus.Loading;
+                return GetPrivilegeStatus == PrivilegeStatus.Loading || UserLoginStatus == LoginStatus.Loading;
             }
         }
 

@@ -1,22 +1,16 @@
 using CouponsMg.Coupons;
-using Dispose.Widows.Net;
 using EasyPay.Enums;
 using EasyPay.Model;
 using EasyPay.Properties;
 using EasyPay.Utils;
-using EasyPay.Utils.CommonMethod;
-using EasyPay.Utils.LogRecord;
 using EasyPay.View;
 using EasyPay.View.Activity;
-using EasyPay.View.Control;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using HandyControl.Controls;
 using HandyControl.Tools.Extension;
 using TorlaVex.Common;
-using TorlaVex.Common.Logger;
-using TorlaVex.Payment.Configuration;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -621,7 +615,7 @@ namespace EasyPay.ViewModel
         {
             // Runs synchronously on the UI thread, so UserLoginStatus is already updated when this
             // returns.
-            App.Current.Dispatcher.Invoke(() =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                 UserLoginStatus = UserAccountHelper.DefaultAccount.CurrentLoginStatus;
                 // The login view is hidden only when the status is Suc and a user object is

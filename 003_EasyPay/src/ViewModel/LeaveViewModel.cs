@@ -1,6 +1,5 @@
 using EasyPay.Model;
 using EasyPay.Properties;
-using EasyPay.View.Control;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
@@ -72,7 +71,7 @@ namespace EasyPay.ViewModel
         /// <summary>
         /// 是否显示双十一活动
         /// </summary>
-        public bool IsDisplayDoubleEleven => DateTime.Now < DateTime.Parse("2022/1/1 00:00:00") && UserAccountHelper.CurrentPlatform != Enums.Platform.win32;
+        public bool IsDisplayDoubleEleven => DateTime.Now < DateTime.Parse("2022/1/1 00:00:00") && UserAccountHelper.DefaultAccount.CurrentPlatform != Enums.Platform.win32;
         /// <summary>
         /// 是否展示native优惠信息
         /// </summary>

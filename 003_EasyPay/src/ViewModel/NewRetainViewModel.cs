@@ -6,7 +6,6 @@ using EasyPay.Utils;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using HandyControl.Tools.Extension;
-using TorlaVex.Account.DataEntities;
 using TorlaVex.Common.Enums;
 using TorlaVex.Payment;
 using SDK360Pay;
@@ -640,7 +639,7 @@ namespace EasyPay.ViewModel
                     {
                         if (x.PurchaseItem?.StoreID == SelectedPurchaseItem.StoreID)
                             if (x.PurchaseItem?.Price == SelectedPurchaseItem.Price && x.CurrentLoginType == loginType)
-                                return (new TimeSpan(DateTime.Now.Ticks - x.CreatTime.Ticks).Minutes <= 20);
+                                return (new TimeSpan(DateTime.Now.Ticks - x.CreatTime.Ticks).TotalMinutes <= 20);
                         return false;
                     });
                     if (result != null)

@@ -187,7 +187,7 @@ namespace EasyPay.ViewModel
             }
 
             // Records when the dialog was shown, as "yyyy-MM-dd HH:mm:ss".
-            UserConfigureHelper.SetRegistryKey("QH_VIPretain_lasttime",
+            DLLRepairNoLogin.AccountHelper.Instance.SetRegistryKey("QH_VIPretain_lasttime",
                 DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
             //开启倒数计时
             CountdownHelper.QHStartTimer();
@@ -374,7 +374,7 @@ namespace EasyPay.ViewModel
                     var qrcodeModels = NationUserAccount.QRCodes.FirstOrDefault(x =>
                         x.PurchaseItem?.StoreID == SelectedPurchaseItem.StoreID &&
                         x.PurchaseItem?.Price == SelectedPurchaseItem.Price && x.CurrentLoginType == loginType &&
-                        new TimeSpan(DateTime.Now.Ticks - x.CreatTime.Ticks).Minutes <= 20);
+                        new TimeSpan(DateTime.Now.Ticks - x.CreatTime.Ticks).TotalMinutes <= 20);
                     if (qrcodeModels != null)
                     {
                         // Only the PaoWan platform draws QR images. The other platforms only watch
@@ -541,8 +541,8 @@ namespace EasyPay.ViewModel
                                             var account = (BaseUserAccount)UserAccountHelper.DefaultAccount;
                                             // The cast applies before the multiply, so RealPrice
                                             // "19" reports 1900 and "19.9" would also report 1900.
-                                            UserAccountHelper.AccountManager.NotifyPurchased((int)RealPrice * 100, "CNY",
-                                                (int)item.VIPType, "QH360LY", tradeNo);
+                                            account.NotifyPurchased((int)RealPrice * 100, "CNY",
+                                                (int)item.VIPType, "QH360LY", tradeNo, true);
 
                                             codeModel.IsReported = true;
                                             CancelEventRegistration();

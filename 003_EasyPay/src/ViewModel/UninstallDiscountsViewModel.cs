@@ -297,7 +297,7 @@ namespace EasyPay.ViewModel
         {
             var data = JsonConvert.DeserializeObject<List<AlipaySigningConfigModel>>(HttpHelp.GetHtmlContent("https://scannerfeedback.vendor.example/PDFConverter-AlipaySigningConfig.json"));
             // Picks the first sign-first offer whose period is "7" days, compared as a string.
-            var value = data.Where(x => x.SigningModel == SigningEnum.SignTheContractFirst && x.PeriodType == PeriodEnum.Day && x.Period.Equals("7")).ToList()
+            var value = data.Where(x => x.SigningModel == SigningEnum.SignTheContractFirst && x.PeriodType == PeriodEnum.DAY && x.Period.Equals("7")).ToList()
                 .FirstOrDefault();
 
             if (value != null)

@@ -1,20 +1,26 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using Config.Net;
 using GlobalConfig;
 using Xunit;
 
 namespace Enterprise.Tests.GlobalConfigPart
 {
-    public class GlobalConfigTests
+    internal static class GlobalConfigSetup
     {
-        static GlobalConfigTests()
+        /// <summary> Before any test starts GlobalConfig: its settings file names a save folder that is gone. </summary>
+        [ModuleInitializer]
+        internal static void WriteSettingsFile()
         {
-            // Before GlobalConfig starts: its settings file names a save folder that is gone.
             string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\PDFConvert", "PDFConverterConfig.ini");
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             File.WriteAllText(file, "[UserConfig]\nDefaultSavePath=/no/such/folder\nCajConversionTimes=3\n");
         }
+    }
+
+    public class GlobalConfigTests
+    {
 
         [Fact]
         public void StartReplacesMissingSavePathWithDocumentsAndKeepsOtherValues()

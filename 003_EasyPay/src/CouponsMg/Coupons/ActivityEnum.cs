@@ -28,6 +28,8 @@ namespace CouponsMg.Coupons
         LY618_BlindBox = 6,
 
         //关怀老用户活动
-        OldUser = 7
+        OldUser = 7,
+        //LY618红包雨活动
+        LY618Activity_RedRain = 8
     }
 }

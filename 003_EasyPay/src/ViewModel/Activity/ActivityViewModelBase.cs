@@ -1,7 +1,5 @@
 using CouponsMg.Coupons;
 using EasyPay.Enums;
-using EasyPay.HttpApi;
-using EasyPay.View.MessageControl;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GlobalConfig;

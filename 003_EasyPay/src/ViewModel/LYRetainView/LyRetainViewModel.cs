@@ -3,7 +3,6 @@ using EasyPay.Enums;
 using EasyPay.Model;
 using EasyPay.Tool;
 using EasyPay.Utils;
-using EasyPay.View.MessageControl;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GlobalConfig;
@@ -521,7 +520,7 @@ namespace EasyPay.ViewModel.LYRetainView
                             x.PurchaseItem?.StoreID == SelectedPurchaseItem.StoreID &&
                             x.PurchaseItem?.Price == SelectedPurchaseItem.Price &&
                             x.CurrentLoginType == loginType &&
-                            new TimeSpan(DateTime.Now.Ticks - x.CreatTime.Ticks).Minutes <= 20
+                            new TimeSpan(DateTime.Now.Ticks - x.CreatTime.Ticks).TotalMinutes <= 20
                         );
                     if (qrcode != null)
                     {
