@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 
 namespace CamoryUI
@@ -31,6 +32,24 @@ namespace CamoryUI
         public static void ShowWarningMessageBox(string message)
         {
             CheckInvokeOnUI(() => MessageBox.Show(message, GetLang("L_Caption_Warning"), MessageBoxButton.OK, MessageBoxImage.Warning));
+        }
+
+        public static void ShowNoticeMessageBox(string message)
+        {
+            CheckInvokeOnUI(() => MessageBox.Show(message, GetLang("L_Caption_Notice"), MessageBoxButton.OK, MessageBoxImage.Information));
+        }
+
+        public static void ShowErrorMessageBox(string message)
+        {
+            CheckInvokeOnUI(() => MessageBox.Show(message, GetLang("L_Caption_Error"), MessageBoxButton.OK, MessageBoxImage.Error));
+        }
+
+        /// <summary> 当前激活的窗口，没有时为主窗口 </summary>
+        public static Window GetAcitveWindow()
+        {
+            Window active = null;
+            CheckInvokeOnUI(() => active = Application.Current?.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive) ?? Application.Current?.MainWindow);
+            return active;
         }
 
         public static void ShowMessageBox(string message)

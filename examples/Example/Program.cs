@@ -49,6 +49,15 @@ namespace Example
                 deviceLogin.Wait(10000);
                 Console.WriteLine($"Device login {AccountHelper.Instance.DeviceAccount.Id}: VIP {AccountHelper.Instance.DeviceAccount.IsVip}, edition VIP {AccountHelper.Instance.isVip}, expires {AccountHelper.Instance.VipExpired:yyyy-MM-dd}");
 
+                // 001: the A/B groups from the remote config and the platform's price override
+                DLLErrorRepairCommon.Configs.AppSettings.Default.Platform = DataServicesPlatform.QH360;
+                var abTest = new DLLErrorRepairCommon.ABTest.ABTest();
+                abTest.ABRouleConfig();
+                abTest.OtherDynamicPriceCludle();
+                Console.WriteLine($"A/B groups: user {EasyPay.UserAccountHelper.UsetRole}, 618 activity {EasyPay.UserAccountHelper.ABLY618ActivityTestRole}, " +
+                    $"week VIP {EasyPay.UserAccountHelper.WeekVipTestRole}, no-login {EasyPay.UserAccountHelper.ABNoLogin}");
+                Console.WriteLine($"Retention price on QH360: {EasyPay.UserAccountHelper.OtherPriceModel?.retain?.price} (was {EasyPay.UserAccountHelper.OtherPriceModel?.retain?.orginPrice})");
+
                 // 003: the payment module: device-code login, the price list and a WeChat QR purchase
                 EasyPay.AccountConfig.Lantanex_AUTH_PackageName = "com.example.dllrepair";
                 EasyPay.AccountConfig.Lantanex_AUTH_Salt = server.Salt;

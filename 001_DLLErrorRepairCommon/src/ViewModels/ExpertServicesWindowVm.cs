@@ -1,3 +1,4 @@
+using CamoryUI;
 using DLLErrorRepairCommon.Windows;
 using System;
 using System.Collections.ObjectModel;
