@@ -50,6 +50,19 @@ namespace Enterprise.Tests.ZenveTorPart
             Assert.True(condition());
         }
 
+        /// <summary> Stored failures that contain the text; the store may be busy with a send (then -1). </summary>
+        private static int StoredCount(string text)
+        {
+            try
+            {
+                return DBHelper.GetUploadFailStringForToday().Count(m => m.Contains(text));
+            }
+            catch (System.IO.IOException)
+            {
+                return -1;
+            }
+        }
+
         private static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
 
         [Fact]
@@ -118,20 +131,20 @@ namespace Enterprise.Tests.ZenveTorPart
             {
                 ZenveTorManager.ReportTracking("Health");
                 ZenveTorManager.TrackCustomEventReport("登录", location, "扫码");
-                WaitFor(() => DBHelper.GetUploadFailStringForToday().Count(m => m.Contains(location)) == 2);
+                WaitFor(() => StoredCount(location) == 2);
             }
             finally
             {
                 server.RefuseTelemetry = false;
             }
-            Assert.DoesNotContain(DBHelper.GetUploadFailStringForToday(), m => m.Contains("\"pageUrl\":\"Health\""));
+            Assert.Equal(0, StoredCount("\"pageUrl\":\"Health\""));
 
             new PostClient();
 
             JObject resent = Received(e => (string)e["en"] == "登录" && (string)e["ep"]["Location"] == location);
             Assert.Equal("扫码", (string)resent["ep"]["ActionType"]);
             Received(e => (string)e["en"] == "Button_click" && (string)e["ep"]["Location"] == location);
-            WaitFor(() => !DBHelper.GetUploadFailStringForToday().Any(m => m.Contains(location)));
+            WaitFor(() => StoredCount(location) == 0);
         }
     }
 }
