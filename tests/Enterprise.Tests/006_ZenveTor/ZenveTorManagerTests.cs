@@ -80,8 +80,12 @@ namespace Enterprise.Tests.ZenveTorPart
         }
 
         [Fact]
-        public void CustomEventIsSentWithItsButtonClickMirror()
+        public void PageAndCustomEventsAreSentWithTheirButtonClickMirror()
         {
+            string pageUrl = Unique("page");
+            ZenveTorManager.ReportTracking(pageUrl);
+            Assert.Equal(0, (int)Received(e => (string)e["en"] == "page_event" && (string)e["ep"]["pageUrl"] == pageUrl)["ep"]["serialNo"]);
+
             string location = Unique("loc");
             ZenveTorManager.TrackCustomEventReport("促销活动页面", location, "打开", "ok");
 
