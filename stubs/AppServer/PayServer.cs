@@ -79,7 +79,7 @@ namespace Stubs
         }
 
         #region test calls
-        /// <summary> Marks a trade paid: its buyer gets the uses or the months of VIP it bought. </summary>
+        /// <summary> Marks a trade paid: its buyer gets the uses or the VIP length it bought. </summary>
         public void MarkPaid(string tradeNo)
         {
             ServerTrade trade = Trades[tradeNo];
@@ -92,7 +92,15 @@ namespace Stubs
                 return;
             }
             account.IsVip = true;
-            account.Expire = (account.Expire > DateTime.Now ? account.Expire : DateTime.Now).AddMonths(trade.VipMonths > 0 ? trade.VipMonths : 12);
+            DateTime from = account.Expire > DateTime.Now ? account.Expire : DateTime.Now;
+            // The length as TorlaVex.Common's ProductVipType gives it: 7 is a week, 13 and 14 are permanent, else months.
+            switch (trade.VipMonths)
+            {
+                case 7: account.Expire = from.AddDays(7); break;
+                case 13:
+                case 14: account.Expire = new DateTime(2099, 12, 31); break;
+                default: account.Expire = from.AddMonths(trade.VipMonths > 0 ? trade.VipMonths : 12); break;
+            }
         }
 
         /// <summary> The official-account code of the given scene is scanned by the WeChat user openId. </summary>
@@ -294,6 +302,8 @@ namespace Stubs
                 target.IsVip = true;
                 target.Expire = account.Expire;
             }
+            account.IsVip = false;
+            account.Expire = default;
             account.EvritraSynced = true;
             return ServerResponse.Json(new { succ = true, statusCode = 200, msg = "同步成功" });
         }
