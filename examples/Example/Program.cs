@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using DLLRepairNoLogin;
@@ -18,6 +19,11 @@ namespace Example
     {
         public static void Main()
         {
+            // What the jobs write (settings, last login, telemetry store) goes into a fresh temp folder of the example's own:
+            // off Windows the user's folders follow these variables.
+            string folder = Path.Combine(Path.GetTempPath(), "enterprise-example-" + Guid.NewGuid().ToString("N"));
+            foreach (string name in new[] { "HOME", "XDG_CONFIG_HOME", "XDG_DATA_HOME", "TMPDIR" })
+                Environment.SetEnvironmentVariable(name, Directory.CreateDirectory(Path.Combine(folder, name)).FullName);
             using (AppServer server = AppServer.Start())
             {
                 // 005: the per-user settings file

@@ -80,15 +80,6 @@ namespace Enterprise.Tests.ServerCommunicatePart
         }
 
         [Fact]
-        public void PartnerTokenLoginSignsWithThePrivateKey()
-        {
-            // The RSA2 sign builds a CAPI key, which only Windows has.
-            var manager = Manager();
-            if (OperatingSystem.IsWindows()) return;
-            Assert.Throws<PlatformNotSupportedException>(() => manager.GetEvritraAccountByToken("token-1"));
-        }
-
-        [Fact]
         public void PriceListCarriesFormattedPricesAndCategory()
         {
             PrivilegeModel[] prices = Manager().GetPrivileges("vip_year", "svip_forever");

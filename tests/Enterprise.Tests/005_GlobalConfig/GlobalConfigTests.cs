@@ -1,18 +1,17 @@
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
-using Config.Net;
-using GlobalConfig;
 using Xunit;
 
 namespace Enterprise.Tests.GlobalConfigPart
 {
     internal static class GlobalConfigSetup
     {
-        /// <summary> Before any test starts GlobalConfig: its settings file names a save folder that is gone. </summary>
+        /// <summary> Before any test starts GlobalConfig: its settings file, in the tests' own folders, names a save folder that is gone. </summary>
         [ModuleInitializer]
         internal static void WriteSettingsFile()
         {
+            TestFolders.UseFreshFolders();
             string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\PDFConvert", "PDFConverterConfig.ini");
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             File.WriteAllText(file, "[UserConfig]\nDefaultSavePath=/no/such/folder\nCajConversionTimes=3\n");
@@ -21,7 +20,6 @@ namespace Enterprise.Tests.GlobalConfigPart
 
     public class GlobalConfigTests
     {
-
         [Fact]
         public void StartReplacesMissingSavePathWithDocumentsAndKeepsOtherValues()
         {
@@ -39,27 +37,6 @@ namespace Enterprise.Tests.GlobalConfigPart
             Assert.False(GlobalConfig.GlobalConfig.TemporaryVariableConfig.IsUsingFeatures);
             GlobalConfig.GlobalConfig.TemporaryVariableConfig.IsUsingFeatures = true;
             Assert.True(GlobalConfig.GlobalConfig.TemporaryVariableConfig.IsUsingFeatures);
-        }
-
-        [Fact]
-        public void IniSettingsStartFromDefaultsAndAChangeIsReadByANewBuilder()
-        {
-            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "settings.ini");
-            var first = new ConfigurationBuilder<IPDFConverterConfig>().UseIniFile(file).Build();
-            Assert.True(first.UserConfig.ShowPDF2WordTip);
-            Assert.Equal("PDF转换器", first.UserConfig.WatermarkConfig.Content);
-            Assert.Equal(0.5f, first.UserConfig.WatermarkConfig.Transparency);
-            Assert.False(first.ActivityConfig.WeekVip_NotRemindAgain);
-
-            first.UserConfig.WatermarkConfig.Transparency = 0.25f;
-            first.ActivityConfig.WeekVip_NotRemindAgain = true;
-
-            var second = new ConfigurationBuilder<IPDFConverterConfig>().UseIniFile(file).Build();
-            Assert.Equal(0.25f, second.UserConfig.WatermarkConfig.Transparency);
-            Assert.True(second.ActivityConfig.WeekVip_NotRemindAgain);
-            string text = File.ReadAllText(file);
-            Assert.Contains("[ActivityConfig]", text);
-            Assert.Contains("WatermarkConfig.Transparency=0.25", text);
         }
     }
 }

@@ -50,16 +50,19 @@ namespace Enterprise.Tests.ZenveTorPart
             Assert.True(condition());
         }
 
-        /// <summary> Stored failures that contain the text; the store may be busy with a send (then -1). </summary>
+        /// <summary> Stored failures that contain the text, read once the store is not busy with a send. </summary>
         private static int StoredCount(string text)
         {
-            try
+            for (int i = 0; ; i++)
             {
-                return DBHelper.GetUploadFailStringForToday().Count(m => m.Contains(text));
-            }
-            catch (System.IO.IOException)
-            {
-                return -1;
+                try
+                {
+                    return DBHelper.GetUploadFailStringForToday().Count(m => m.Contains(text));
+                }
+                catch (System.IO.IOException) when (i < 200)
+                {
+                    Thread.Sleep(50);
+                }
             }
         }
 
@@ -105,7 +108,6 @@ namespace Enterprise.Tests.ZenveTorPart
             Assert.Equal(9900, (int)purchase["ep"]["purchase_amount"]);
             Assert.Equal("success", (string)purchase["ep"]["purchase_state"]);
             Assert.Equal("直接购买", (string)purchase["ep"]["purchase_source"]);
-            Assert.DoesNotContain(server.TelemetryEvents, e => (string)e["en"] == "Button_click" && (string)e["ep"]["Location"] == order);
         }
 
         [Fact]

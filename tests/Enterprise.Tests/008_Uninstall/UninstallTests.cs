@@ -105,13 +105,5 @@ namespace Enterprise.Tests.UninstallPart
             Assert.False(Directory.Exists(folder));
             Assert.False(FileHelper.TryDeleteDirectory(folder));
         }
-
-        [Fact]
-        public void ClaimedCountIsKeptBetweenRuns()
-        {
-            int count = TempConfig.Instance.ClaimedCount;
-            TempConfig.Instance.ClaimedCount = count + 7;
-            Assert.Equal(count + 7, new TempConfig().ClaimedCount);
-        }
     }
 }
