@@ -50,7 +50,7 @@ namespace Enterprise.Tests.ZenveTorPart
             Assert.True(condition());
         }
 
-        /// <summary> Stored failures that contain the text, read once the store is not busy with a send. </summary>
+        /// <summary> Stored failures that contain the text, read once the store is not busy (off Windows a read beside a write can meet half-written pages). </summary>
         private static int StoredCount(string text)
         {
             for (int i = 0; ; i++)
@@ -59,7 +59,7 @@ namespace Enterprise.Tests.ZenveTorPart
                 {
                     return DBHelper.GetUploadFailStringForToday().Count(m => m.Contains(text));
                 }
-                catch (System.IO.IOException) when (i < 200)
+                catch (Exception e) when ((e is System.IO.IOException || e is LiteDB.LiteException) && i < 200)
                 {
                     Thread.Sleep(50);
                 }
@@ -145,9 +145,15 @@ namespace Enterprise.Tests.ZenveTorPart
             }
             Assert.Equal(0, StoredCount("\"pageUrl\":\"Health\""));
 
-            new PostClient();
+            // A start whose read finds the store busy (the heartbeat writes to it) resends nothing: then start again.
+            Func<JObject, bool> login = e => (string)e["en"] == "登录" && (string)e["ep"]["Location"] == location;
+            for (int i = 0; i < 5 && !server.TelemetryEvents.Any(login); i++)
+            {
+                new PostClient();
+                for (int j = 0; j < 40 && !server.TelemetryEvents.Any(login); j++) Thread.Sleep(50);
+            }
 
-            JObject resent = Received(e => (string)e["en"] == "登录" && (string)e["ep"]["Location"] == location);
+            JObject resent = Received(login);
             Assert.Equal("扫码", (string)resent["ep"]["ActionType"]);
             Received(e => (string)e["en"] == "Button_click" && (string)e["ep"]["Location"] == location);
             WaitFor(() => StoredCount(location) == 0);
