@@ -33,7 +33,7 @@ namespace EasyPay
 
     class MachineCodeUserAccount : NationUserAccount
     {
-        public new Task<bool> LoginAsyncByDeviceID()
+        public override Task<bool> LoginAsyncByDeviceID()
         {
             LoginType = GetLoginType();
             CurrentLoginStatus = EasyPay.Enums.LoginStatus.Loading;

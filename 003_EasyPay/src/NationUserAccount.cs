@@ -45,7 +45,7 @@ namespace EasyPay
         #region 登录
 
         /// <summary> 以设备号登录 </summary>
-        public Task<bool> LoginAsyncByDeviceID()
+        public virtual Task<bool> LoginAsyncByDeviceID()
         {
             LoginType = LoginType.MachineCode;
             UserKey = UserAccountHelper.MachineCode;

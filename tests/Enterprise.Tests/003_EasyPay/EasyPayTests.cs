@@ -39,8 +39,10 @@ namespace Enterprise.Tests.EasyPayPart
         public async Task DeviceCodeLoginTakesTheVipStateFromTheServer()
         {
             var vipMessages = new List<bool>();
+            var statuses = new List<LoginStatus>();
             var recipient = new object();
             Messenger.Default.Register<bool>(recipient, "TrackVip", vipMessages.Add);
+            Account.CurrentLoginStatusChanged += statuses.Add;
             try
             {
                 Assert.True(await Account.ThirdPartLoginAsync());
@@ -51,12 +53,13 @@ namespace Enterprise.Tests.EasyPayPart
                 await Account.GetAllPrivilegeItem();
                 PayResult order = await Account.CreatCodeStr(Account.Privileges.Single(p => p.Key == "vip_year"), LoginType.Wechat);
                 server.MarkPaid(order.PurchaseOrder);
-                Account.UserLogoutAsync();
                 Assert.True(await Account.ThirdPartLoginAsync());
 
                 Assert.True(Account.User.IsVIP);
                 Assert.StartsWith(DateTime.Now.AddMonths(12).ToString("yyyy-MM-dd"), Account.User.ExpiredDate);
-                Assert.Equal(new[] { false, false, true }, vipMessages);
+                // The device-code account's own login goes through Loading each time, so the paid VIP is announced.
+                Assert.Equal(new[] { LoginStatus.Loading, LoginStatus.Suc, LoginStatus.Loading, LoginStatus.Suc }, statuses);
+                Assert.Equal(new[] { false, false, false, true }, vipMessages);
             }
             finally
             {
