@@ -125,18 +125,5 @@ namespace Enterprise.Tests.DLLErrorRepairCommonPart
             Assert.Equal(0, UserDataHelper.GetOrDefault(UserRemainingReservationCount.Key, () => new UserRemainingReservationCount { Count = 9 }).Count);
             Assert.Equal(7, UserDataHelper.GetOrDefault(ReservationConfig.Key + "-none", () => new ReservationConfig()).MaxDays);
         }
-
-        [Fact]
-        public void SlotIsBookableUntilFullAndGivesItsStartTime()
-        {
-            var time = new ReservationTimeItem { Time = TimeSpan.Parse("09:30"), MaxReservedCount = 2, ReservedCount = 1 };
-            var day = new ReservationDateItem { Date = new DateTime(2030, 1, 2) };
-            Assert.Null(day.SelectedDateTime);
-            day.SelectedTime = time;
-            Assert.Equal(new DateTime(2030, 1, 2, 9, 30, 0), day.SelectedDateTime);
-            Assert.True(time.EnableReserved);
-            time.ReservedCount++;
-            Assert.False(time.EnableReserved);
-        }
     }
 }

@@ -57,7 +57,6 @@ namespace Enterprise.Tests.EasyPayPart
 
                 Assert.True(Account.User.IsVIP);
                 Assert.StartsWith(DateTime.Now.AddMonths(12).ToString("yyyy-MM-dd"), Account.User.ExpiredDate);
-                // The device-code account's own login goes through Loading each time, so the paid VIP is announced.
                 Assert.Equal(new[] { LoginStatus.Loading, LoginStatus.Suc, LoginStatus.Loading, LoginStatus.Suc }, statuses);
                 Assert.Equal(new[] { false, false, false, true }, vipMessages);
             }

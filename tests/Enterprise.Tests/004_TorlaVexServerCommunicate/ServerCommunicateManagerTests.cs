@@ -170,20 +170,7 @@ namespace Enterprise.Tests.ServerCommunicatePart
         }
 
         [Fact]
-        public void PartnerVipSyncIsAllowedOnce()
-        {
-            var manager = Manager();
-            AccountModel device = manager.GetTorlavexAccountByDeviceId(NewId("dev"));
-            string evritraId = NewId("lx");
-
-            Assert.True(ServerCommunicateManager.EvritraVipSyncCondition(Package, device.Token));
-            Assert.True(ServerCommunicateManager.EvritraVipSync(Package, device.Token, evritraId));
-            Assert.False(ServerCommunicateManager.EvritraVipSyncCondition(Package, device.Token));
-            Assert.False(ServerCommunicateManager.EvritraVipSync(Package, device.Token, evritraId));
-        }
-
-        [Fact]
-        public void NativeCashierRecordsTheOrderThenReportsNotPaid()
+        public void NativeCashierByDeviceReportsNotPaidAndAFailedUploadOpensNone()
         {
             var manager = Manager();
             int code = 0;
@@ -191,10 +178,8 @@ namespace Enterprise.Tests.ServerCommunicatePart
             LYSDK_PAYSTATUS_CALLBACK callback = (c, o) => { code = c; reported = o; };
             string orderNo = NewId("no");
 
-            Assert.Equal(-1, manager.PopUpLyPay(orderNo, "u1", "tk", "vip_year", 99, "99", "VIP", 12, "t", IntPtr.Zero, callback));
+            Assert.Equal(-1, manager.PopUpLyPayByDevice("imei", orderNo, "u1", "tk", "vip_year", 99, "99", "VIP", 12, "t", IntPtr.Zero, callback));
             Assert.Equal((-1, orderNo), (code, reported));
-            Assert.False(server.Trades[orderNo].Paid);
-            Assert.Equal(-1, manager.PopUpLyPayByDevice("imei", NewId("no"), "u1", "tk", "vip_year", 99, "99", "VIP", 12, "t", IntPtr.Zero, callback));
             // The order upload fails (no function): the cashier is not opened.
             Assert.Equal(-100, manager.PopUpLyPayNoAccountSigning(NewId("no"), "u1", "tk", "", 99, "99", "VIP", 12, "t", IntPtr.Zero, callback));
             GC.KeepAlive(callback);

@@ -145,7 +145,7 @@ namespace Enterprise.Tests.ZenveTorPart
             }
             Assert.Equal(0, StoredCount("\"pageUrl\":\"Health\""));
 
-            // A start whose read finds the store busy (the heartbeat writes to it) resends nothing: then start again.
+            // A start that finds the store busy (the heartbeat writes to it) resends nothing: start again.
             Func<JObject, bool> login = e => (string)e["en"] == "登录" && (string)e["ep"]["Location"] == location;
             for (int i = 0; i < 5 && !server.TelemetryEvents.Any(login); i++)
             {

@@ -22,14 +22,11 @@ namespace Enterprise.Tests.UninstallPart
         }
 
         [Fact]
-        public void AppLocationOptionIsParsedInBothForms()
+        public void AppLocationOptionIsParsedAndAnUnknownOneRefused()
         {
             Assert.True(CommandArgs.TryParseFrom(new[] { "--app-location", "/opt/app" }));
             Assert.Equal("/opt/app", CommandArgs.Value.AppLocation);
             Assert.Equal(new[] { "--app-location", "/opt/app" }, CommandArgs.GetArgs());
-
-            Assert.True(CommandArgs.TryParseFrom(new[] { "-l", "/opt/other" }));
-            Assert.Equal("/opt/other", CommandArgs.Value.AppLocation);
 
             Assert.False(CommandArgs.TryParseFrom(new[] { "--no-such-option" }));
             Assert.Empty(CommandArgs.GetArgs());

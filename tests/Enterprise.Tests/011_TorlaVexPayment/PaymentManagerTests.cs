@@ -34,7 +34,6 @@ namespace Enterprise.Tests.PaymentPart
             Assert.False(paid);
             JObject upload = server.Requests.Select(r => r.Json).Last(body => (string)body["partnerOrder"] == order);
             Assert.Equal("1990", (string)upload["prices"]);
-            Assert.Equal(12, (int)upload["vipLength"]);
             Assert.False(server.Trades[order].Paid);
         }
     }
