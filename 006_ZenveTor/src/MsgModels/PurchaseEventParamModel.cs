@@ -45,13 +45,13 @@ namespace ZenveTor.MsgModels
         /// <summary>
         /// 购买的商量详情
         /// </summary>
-        [JsonProperty("SerialNo")]
+        [JsonProperty("Purchase_Content")]
         public string PurchaseContent { get; set; }
 
         /// <summary>
         /// 购买商品数量
         /// </summary>
-        [JsonProperty("Purchase_Content")]
+        [JsonProperty("SerialNo")]
         public int SerialNo { get; set; }
 
 

@@ -48,6 +48,7 @@ namespace ZenveTor.Utils
         /// <returns></returns>
         public static string[] GetUploadFailStringForToday()
         {
+            lock (DBLocker)
             using (var db = new LiteDatabase(savePath + "/" + AppName + "/" + DBName))
             {
                 var col = db.GetCollection<UploadFailMsg>("UploadFailMsg");
@@ -70,7 +71,8 @@ namespace ZenveTor.Utils
         public static long GetFirstLauchTime()
         {
             long time;
-            // This read-then-insert runs outside DBLocker, unlike the write methods.
+            // The read-then-insert holds DBLocker, like the write methods.
+            lock (DBLocker)
             using (var db = new LiteDatabase($@"{savePath}/{AppName}/{DBName}"))
             {
                 var con = db.GetCollection<Config>("Config");

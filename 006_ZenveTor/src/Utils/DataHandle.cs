@@ -48,12 +48,12 @@ namespace ZenveTor.Utils
             foreach (System.Reflection.PropertyInfo pi in propertys)
             {
 
-                // Every matched value is cast straight to string, so a non-string value in the
-                // dictionary throws InvalidCastException.
+                // Every matched value is read as its text, so numbers and bools convert too, and a
+                // null value reads as empty.
                 if (dic.ContainsKey(pi.Name))
                 {
                     //根据实体属性，获取对应字典value
-                    value = (string)dic[pi.Name];
+                    value = Convert.ToString(dic[pi.Name]);
                     //根据实体属性,设置相应的类型默认值
                     object defaultVal;
                     if (pi.PropertyType.Name.Equals("String"))
@@ -63,9 +63,9 @@ namespace ZenveTor.Utils
                     else if (pi.PropertyType.Name.Equals("Boolean"))
                     {
                         defaultVal = false;
-                        // Only "1" or "on" mean true; any other text, such as "true", becomes
+                        // Only "1", "on" or "true" (in any case) mean true; any other text becomes
                         // False.
-                        value = (value.Equals("1") || value.Equals("on")).ToString();
+                        value = (value.Equals("1") || value.Equals("on") || value.Equals("true", StringComparison.OrdinalIgnoreCase)).ToString();
                     }
                     else if (pi.PropertyType.Name.Equals("Decimal"))
                     {
@@ -73,9 +73,9 @@ namespace ZenveTor.Utils
                     }
                     else
                     {
-                        // Numeric types other than Decimal fall back to a boxed int 0, which
-                        // SetValue rejects for a long or double property when the value is empty.
-                        defaultVal = 0;
+                        // Other value types (long, double, DateTime, their Nullable forms) take the
+                        // default of their own type when the value is empty.
+                        defaultVal = pi.PropertyType.IsValueType ? Activator.CreateInstance(Nullable.GetUnderlyingType(pi.PropertyType) ?? pi.PropertyType) : null;
                     }
 
                     //根据类型T的属性，将dictionary的值转为相应的类型并赋值
@@ -87,9 +87,12 @@ namespace ZenveTor.Utils
                     }
                     else if (pi.PropertyType.GetGenericTypeDefinition() == typeof(Nullable<>))
                     {
-                        // A generic type that is not Nullable leaves convertVal with the value
-                        // from the previous property.
                         convertVal = String.IsNullOrEmpty(value) ? defaultVal : Convert.ChangeType(value, Nullable.GetUnderlyingType(pi.PropertyType));
+                    }
+                    else
+                    {
+                        // Other generic types, such as lists, take the dictionary's own object.
+                        convertVal = dic[pi.Name];
                     }
 
                     //赋值

@@ -111,6 +111,7 @@ namespace ZenveTor.Utils
         /// Only ever set through Instance, so ReadInfo runs at most once per cached instance.
         /// </summary>
         private static LocalInfoReader localInfoReader;
+        private static readonly object instanceLock = new object();
 
         public string MachineGUID { get; private set; }
         public string CpuId { get; set; }
@@ -123,8 +124,9 @@ namespace ZenveTor.Utils
         {
             get
             {
-                // There is no lock here. Two threads arriving at once can each build and read a
-                // separate instance, and the last one assigned is kept.
+                // The lock makes a second thread wait until the first has built and read the one
+                // instance.
+                lock (instanceLock)
                 if (localInfoReader == null)
                 {
                     localInfoReader = new LocalInfoReader();
@@ -149,8 +151,8 @@ namespace ZenveTor.Utils
                 : "Select " + wmiObjProperty + " FROM " + wmiObjName + " where " + condition;
             try
             {
-                var win32_Processor = new ManagementObjectSearcher(wmiScope, query);
-                var managementObjectCollection = win32_Processor.Get();
+                using var win32_Processor = new ManagementObjectSearcher(wmiScope, query);
+                using var managementObjectCollection = win32_Processor.Get();
                 var result = default(T);
                 foreach (var managementObject in managementObjectCollection)
                 {
@@ -350,7 +352,7 @@ namespace ZenveTor.Utils
                 var nis = NetworkInterface.GetAllNetworkInterfaces();
                 var prefiexs = new[]
                 {
-                    "000569", "000C29", "005056", "001c14", // VMware
+                    "000569", "000C29", "005056", "001C14", // VMware
                     "001C42", // parallels
                     "0003FF", // microsoft virtual pc
                     "000F4B", // virtual iron 4

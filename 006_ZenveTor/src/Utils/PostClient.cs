@@ -243,6 +243,9 @@ namespace ZenveTor.Utils
                     Task.Run(() =>
                     {
                         bool suc = false;
+                        // The stored copy is matched by its JSON text as read back, before Send
+                        // stamps the current VIP flag onto the model.
+                        string storedMsg = JsonConvert.SerializeObject(sendMsg);
                         // Up to three attempts back to back with no delay; each can wait up to the
                         // 10 s client timeout.
                         for (int i = 0; i < 3; i++)
@@ -250,12 +253,10 @@ namespace ZenveTor.Utils
                             suc = Send(sendMsg);
                             if (suc) { break; }
                         }
-                        // The stored copy is deleted by matching its JSON text, so the event must
-                        // serialize to the same string it was stored as.
                         if (suc && msgKind == MsgKind.ReSend)
                         {
                             //本次发送的是上次需要重新发送的消息,发送成功，需要删除
-                            DBHelper.DeleteUploadFailString(JsonConvert.SerializeObject(sendMsg));
+                            DBHelper.DeleteUploadFailString(storedMsg);
                         }
                         // Only first sends are stored on failure. A failed ReSend stays stored as
                         // it was, and Health events are dropped.

@@ -78,7 +78,7 @@ namespace ZenveTor.Utils
             {
                 // FileMode.Create truncates an existing file. Encoding.Default is the system ANSI
                 // code page, not UTF-8.
-                FileStream fs = new FileStream(filePath, FileMode.Create);
+                using FileStream fs = new FileStream(filePath, FileMode.Create);
                 // 字符串转化为字节数组
                 var data = Encoding.Default.GetBytes(txtConteng);
                 // 写入字符
@@ -93,7 +93,7 @@ namespace ZenveTor.Utils
         }
 
         /// <summary>
-        /// Adds an inheriting full-control allow rule for the Everyone group. Returns whether the
+        /// Adds an inheriting full-control allow rule for the current user. Returns whether the
         /// ACL changed, and false on any error.
         /// </summary>
         public static bool AddSecurityControll2Folder(string dirPath)
@@ -109,9 +109,9 @@ namespace ZenveTor.Utils
                 //设定文件ACL继承
                 InheritanceFlags inherits = InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit;
 
-                FileSystemAccessRule acRule = new System.Security.AccessControl.FileSystemAccessRule("Everyone", FileSystemRights.FullControl, inherits, PropagationFlags.None, AccessControlType.Allow);
+                FileSystemAccessRule acRule = new System.Security.AccessControl.FileSystemAccessRule(System.Security.Principal.WindowsIdentity.GetCurrent().User, FileSystemRights.FullControl, inherits, PropagationFlags.None, AccessControlType.Allow);
 
-                //添加ereryone用户组的访问权限规则 完全控制权限
+                //添加当前用户的访问权限规则 完全控制权限
                 ds.ModifyAccessRule(System.Security.AccessControl.AccessControlModification.Add, acRule, out bool isModified);
 
                 //设置访问权限

@@ -15,16 +15,16 @@ namespace ZenveTor.Utils
             var query = string.IsNullOrWhiteSpace(condition) ?
                             $"Select {wmiObjProperty} FROM {wmiObjName}" :
                             $"Select {wmiObjProperty} FROM {wmiObjName} where {condition}";
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(wmiScope, query);
-            ManagementObjectCollection collection = searcher.Get();
+            using ManagementObjectSearcher searcher = new ManagementObjectSearcher(wmiScope, query);
+            using ManagementObjectCollection collection = searcher.Get();
             T retVal = default(T);
             foreach (ManagementObject managementObj in collection)
             {
                 object queryObj = managementObj[wmiObjProperty];
+                managementObj.Dispose();
                 if (queryObj != null)
                 {
                     retVal = (T)queryObj;
-                    managementObj.Dispose();
                     break;
                 }
             }

@@ -102,12 +102,14 @@ namespace Enterprise.Tests.ZenveTorPart
         public void PurchaseIsReportedWithOrderAndState()
         {
             string order = Unique("order");
-            ZenveTorManager.ReportPurchase(PurchaseEventParamModel.PurchaseCategory.one_year, 9900, "CNY", "QH360", order, true, null);
+            ZenveTorManager.ReportPurchase(PurchaseEventParamModel.PurchaseCategory.one_year, 9900, "CNY", "QH360", order, true, null, "年度会员");
 
             JObject purchase = Received(e => (string)e["en"] == "purchase" && (string)e["ep"]["purchase_order"] == order);
             Assert.Equal(9900, (int)purchase["ep"]["purchase_amount"]);
             Assert.Equal("success", (string)purchase["ep"]["purchase_state"]);
             Assert.Equal("直接购买", (string)purchase["ep"]["purchase_source"]);
+            Assert.Equal("年度会员", (string)purchase["ep"]["Purchase_Content"]);
+            Assert.Equal(JTokenType.Integer, purchase["ep"]["SerialNo"].Type);
         }
 
         [Fact]
@@ -133,6 +135,8 @@ namespace Enterprise.Tests.ZenveTorPart
         {
             string location = Unique("resend");
             server.RefuseTelemetry = true;
+            // The VIP flag changes between the store and the resend (the resending client starts with its own flag).
+            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(true, "TrackVip");
             try
             {
                 ZenveTorManager.ReportTracking("Health");
@@ -142,6 +146,7 @@ namespace Enterprise.Tests.ZenveTorPart
             finally
             {
                 server.RefuseTelemetry = false;
+                GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(false, "TrackVip");
             }
             Assert.Equal(0, StoredCount("\"pageUrl\":\"Health\""));
 
@@ -157,6 +162,34 @@ namespace Enterprise.Tests.ZenveTorPart
             Assert.Equal("扫码", (string)resent["ep"]["ActionType"]);
             Received(e => (string)e["en"] == "Button_click" && (string)e["ep"]["Location"] == location);
             WaitFor(() => StoredCount(location) == 0);
+        }
+    
+        private class Fields
+        {
+            public string Name { get; set; }
+            public bool On { get; set; }
+            public bool Off { get; set; }
+            public long Count { get; set; }
+            public DateTime When { get; set; }
+            public List<string> Tags { get; set; }
+            public int Size { get; set; }
+        }
+
+        [Fact]
+        public void DictionaryValuesOfEveryKindFillTheObject()
+        {
+            var tags = new List<string> { "a" };
+            var model = DataHandle.DicToObject<Fields>(new Dictionary<string, object>
+            {
+                { "Name", "n" }, { "On", "true" }, { "Off", null }, { "Count", "" }, { "When", "" }, { "Tags", tags }, { "Size", 5 }
+            });
+
+            Assert.Equal("n", model.Name);
+            Assert.True(model.On);
+            Assert.False(model.Off);
+            Assert.Equal(0L, model.Count);
+            Assert.Same(tags, model.Tags);
+            Assert.Equal(5, model.Size);
         }
     }
 }
