@@ -384,7 +384,7 @@ namespace TorlaVex.ServerCommunicate
                     QRcode = result.Data.data.tradeUrl,
                     CheckPass = null,
                     TradeNo = tradeNo,
-                    Price = ((int)price) * 100
+                    Price = (int)((decimal)price * 100)
                 };
                 SetCache(accountId, functionId, AccountCategory.Evritra, qRcodeModel);
                 return qRcodeModel;
@@ -428,9 +428,9 @@ namespace TorlaVex.ServerCommunicate
 
             request.AddJsonBody(purchaseRequestJson);
             var result = restClient.Post<PurchaseResponseJsonModel>(request);
-            // Unlike PurchaseEvritraAccount, this method does not check succ. Any response that
-            // parsed into data is treated as an order and gets cached.
-            if (result.IsSuccessful && result.Data != null)
+            // Like PurchaseEvritraAccount, only a response whose succ is "True" is an order and
+            // gets cached.
+            if (result.IsSuccessful && result.Data != null && result.Data.succ == "True")
             {
                 var tradeNo = result.Data.data.tradeNo;
                 var qRcodeModel = new QRcodeModel(AccountCategory.Evritra, true)
@@ -438,7 +438,7 @@ namespace TorlaVex.ServerCommunicate
                     QRcode = result.Data.data.tradeUrl,
                     CheckPass = null,
                     TradeNo = tradeNo,
-                    Price = ((int)price) * 100
+                    Price = (int)((decimal)price * 100)
                 };
                 SetCache(accountId, functionId, AccountCategory.Evritra, qRcodeModel);
                 return qRcodeModel;
@@ -528,7 +528,7 @@ namespace TorlaVex.ServerCommunicate
                     retModel.TradeNo = result.Data.data.outTradeId == null ? result.Data.data.out_trade_no : result.Data.data.outTradeId;
                     var checkPass = GetCheckPass(useId, retModel.TradeNo, category);
                     retModel.CheckPass = checkPass;
-                    retModel.Price = (int)price * 100;
+                    retModel.Price = (int)((decimal)price * 100);
                     return retModel;
                 }
                 return null;

@@ -221,7 +221,7 @@ namespace TorlaVex.ServerCommunicate.JsonModel
         /// <returns></returns>
         public string GetTimeStamp()
         {
-            return Convert.ToInt64((DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds).ToString();
+            return Convert.ToInt64((DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds).ToString();
         }
 
         public string GetNoncestr()

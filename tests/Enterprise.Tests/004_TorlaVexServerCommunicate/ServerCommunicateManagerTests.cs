@@ -103,8 +103,12 @@ namespace Enterprise.Tests.ServerCommunicatePart
             Assert.StartsWith("https://cloud-rest.lenovomm.com/cashier?tradeNo=", order.QRcode);
             Assert.Equal(9900, order.Price);
             Assert.Same(order, manager.PurchaseEvritraAccountWithLogin(user, "vip_year", 99, "99", "VIP", 12, "t"));
-            Assert.NotEqual(order.TradeNo, manager.PurchaseEvritraAccount(user, "tk", "vip_month", 29.9, "29.9", "VIP", 1, "t").TradeNo);
+            QRcodeModel month = manager.PurchaseEvritraAccount(user, "tk", "vip_month", 29.9, "29.9", "VIP", 1, "t");
+            Assert.NotEqual(order.TradeNo, month.TradeNo);
+            Assert.Equal(2990, month.Price);
+            Assert.Equal(1990, manager.PurchaseEvritraAccountWithLogin(NewId("lx"), "vip_year", 19.9, "19.9", "VIP", 12, "t").Price);
             Assert.Null(manager.PurchaseEvritraAccount(user, "tk", "", 99, "99", "VIP", 12, "t"));
+            Assert.Null(manager.PurchaseEvritraAccountWithLogin(user, "", 99, "99", "VIP", 12, "t"));
         }
 
         [Theory]
@@ -117,6 +121,7 @@ namespace Enterprise.Tests.ServerCommunicatePart
 
             QRcodeModel order = manager.PurchaseTorlavexAccount(account.Id, 19.9, "VIP", 12, "2026-12-13", category);
             Assert.Equal(1990, order.Price);
+            Assert.Equal(1990, manager.PurchaseTimeTorlavexAccount("vip_year", account.Id, 19.9, "VIP", 12, "t", category).Price);
             Assert.Contains(order.TradeNo, order.CheckPass);
             await order.UpdateStatusAsync();
             Assert.Equal(TradeStatus.NotPay, order.TradeStatus);
