@@ -9,12 +9,18 @@ namespace Uninstall.Utils
     {
         /// <summary>
         /// 删除自身所在的文件夹和文件
+        /// Only the copy under Temp is deleted: when the copy could not be made or started, the
+        /// program runs in the install folder, which stays.
         /// </summary>
         public static void TryDeleteCurrentExeDirectory()
         {
             try
             {
                 var directory = Directory.GetParent(Assembly.GetExecutingAssembly().Location).FullName;
+                if (!directory.StartsWith(Path.GetTempPath(), StringComparison.OrdinalIgnoreCase))
+                {
+                    return;
+                }
                 var rootDirectory = Directory.GetDirectoryRoot(directory);
                 ProcessHelper.TryExecuteCommand($"for /l %i in (1,1,20) do @(rmdir /s /q \"{directory}\" && exit) & timeout /t 1 > nul", rootDirectory);
             }
