@@ -93,7 +93,7 @@ namespace DLLRepairNoLogin
                 
             }
 
-            set { _isForeverVip = value; }
+            set { _isVip = value; }
         }
         public bool isForeverVip
         {
@@ -257,9 +257,9 @@ namespace DLLRepairNoLogin
         {
             if (isEvritraIntermodalPack)
             {
-                // Clears the current user and restarts the device sign-in before a new manual
+                // Clears the current user and finishes the device sign-in before a new manual
                 // sign-in.
-                Instance.LoginOut();
+                await Instance.LoginOut();
             }
             bool result;
             switch (PackageChannel)
@@ -289,19 +289,18 @@ namespace DLLRepairNoLogin
             }
         }
 
-        public async void LoginByDevice()
+        public async Task LoginByDevice()
         {
             await AccountManager.Instance.LoginByDeviceId(AccountCategory.Evritra);
             DeviceAccount = GetCurrentAccount();
         }
 
-        public void LoginByAuto()
+        public async void LoginByAuto()
         {
             if (isEvritraIntermodalPack)
             {
-                // LoginByDevice is async void, so the code below runs before the device sign-in
-                // completes.
-                LoginByDevice();
+                // The device sign-in completes before the manual one starts.
+                await LoginByDevice();
                 if (IsEvritraLogin)
                 {
                     Login();
@@ -340,7 +339,7 @@ namespace DLLRepairNoLogin
 
         }
 
-        public async void LoginOut()
+        public async Task LoginOut()
         {
             AccountManager.Instance.Logout();
 
@@ -349,7 +348,7 @@ namespace DLLRepairNoLogin
             {
                 IsEvritraLogin = false;
                 // The partner edition falls back to the device account after the user signs out.
-                LoginByDevice();
+                await LoginByDevice();
             }
         }
 
@@ -411,8 +410,10 @@ namespace DLLRepairNoLogin
             // refresh. DeviceAccount must be non-null here.
             DeviceAccount.VipExpired = new DateTime(1, 1, 1);
             DeviceAccount.IsVip = false;
-            // The setter is bypassed, so listeners are notified by hand and no property-changed
-            // events are raised.
+            // The setter is bypassed, so listeners and bindings are notified by hand.
+            RaisePropertyChanged(nameof(isVip));
+            RaisePropertyChanged(nameof(isForeverVip));
+            RaisePropertyChanged(nameof(VipExpired));
             DeviceAccountChanged?.Invoke(DeviceAccount);
         }
 
