@@ -121,11 +121,11 @@ namespace DLLErrorRepairCommon.ABTest
                 // This runs synchronously and blocks the caller until the whole body is read. Any
                 // failure is only written to the console, and assignment does not run for that
                 // attempt.
-                HttpWebResponse respone = (HttpWebResponse)HttpWebRequest.Create(url).GetResponse();
+                using HttpWebResponse respone = (HttpWebResponse)HttpWebRequest.Create(url).GetResponse();
                 long totalBytes = respone.ContentLength;
-                Stream st = respone.GetResponseStream();
+                using Stream st = respone.GetResponseStream();
                 // FileMode.Create truncates the previous copy as soon as the response is open.
-                Stream so = new FileStream(locationPath, FileMode.Create);
+                using Stream so = new FileStream(locationPath, FileMode.Create);
 
                 long totalDownloadedByte = 0;
                 byte[] by = new byte[1024 * 2];
@@ -893,10 +893,10 @@ namespace DLLErrorRepairCommon.ABTest
         {
             try
             {
-                HttpWebResponse respone = (HttpWebResponse)HttpWebRequest.Create(price_url).GetResponse();
+                using HttpWebResponse respone = (HttpWebResponse)HttpWebRequest.Create(price_url).GetResponse();
                 long totalBytes = respone.ContentLength;
-                Stream st = respone.GetResponseStream();
-                Stream so = new FileStream(dynamicLocationPath, FileMode.Create);
+                using Stream st = respone.GetResponseStream();
+                using Stream so = new FileStream(dynamicLocationPath, FileMode.Create);
                 long totalDownloadedByte = 0;
                 byte[] by = new byte[1024 * 2];
                 int osize = st.Read(by, 0, (int)by.Length);
@@ -1023,10 +1023,10 @@ namespace DLLErrorRepairCommon.ABTest
         {
             try
             {
-                HttpWebResponse respone = (HttpWebResponse)HttpWebRequest.Create(otherPrice_url).GetResponse();
+                using HttpWebResponse respone = (HttpWebResponse)HttpWebRequest.Create(otherPrice_url).GetResponse();
                 long totalBytes = respone.ContentLength;
-                Stream st = respone.GetResponseStream();
-                Stream so = new FileStream(otherdynamicLocationPath, FileMode.Create);
+                using Stream st = respone.GetResponseStream();
+                using Stream so = new FileStream(otherdynamicLocationPath, FileMode.Create);
                 long totalDownloadedByte = 0;
                 byte[] by = new byte[1024 * 20];
                 int osize = st.Read(by, 0, (int)by.Length);

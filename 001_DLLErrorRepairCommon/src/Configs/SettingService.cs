@@ -113,8 +113,8 @@ namespace DLLErrorRepairCommon.Configs
                 // "zh", which matches the first region code containing "zh".
                 var region = value.Split('-')[0];
                 var current = LanguageList.FirstOrDefault(item => item.RegionCode.Contains(region));
-                // An unmatched language falls back to en-US. Listeners below still receive the
-                // value that was passed in, not the fallback.
+                // An unmatched language falls back to en-US, and listeners below receive the
+                // fallback.
                 if (current == null)
                 {
                     _language = "en-US";
@@ -137,9 +137,8 @@ namespace DLLErrorRepairCommon.Configs
 
                 try
                 {
-                    // A merged dictionary with no Source throws here, and the catch treats that as
-                    // no match.
-                    resourceDictionary = resList.FirstOrDefault(d => d.Source.OriginalString.Equals(requestedCulture));
+                    // A merged dictionary with no Source is passed over.
+                    resourceDictionary = resList.FirstOrDefault(d => d.Source != null && d.Source.OriginalString.Equals(requestedCulture));
                 }
                 catch (Exception)
                 { }
@@ -149,7 +148,7 @@ namespace DLLErrorRepairCommon.Configs
                 {
                     //如果获取失败，则设置成中文，然后再查一遍
                     requestedCulture = @"Resources/zh-CN.xaml";
-                    resourceDictionary = resList.FirstOrDefault(d => d.Source.OriginalString.Equals(requestedCulture));
+                    resourceDictionary = resList.FirstOrDefault(d => d.Source != null && d.Source.OriginalString.Equals(requestedCulture));
                 }
 
                 // Remove then Add moves the dictionary to the end of MergedDictionaries, so its
@@ -157,7 +156,7 @@ namespace DLLErrorRepairCommon.Configs
                 Application.Current.Resources.MergedDictionaries.Remove(resourceDictionary);
                 Application.Current.Resources.MergedDictionaries.Add(resourceDictionary);
 
-                LanguageChangedHandler?.Invoke(value);
+                LanguageChangedHandler?.Invoke(_language);
                 OnPropertyChanged();
             }
         }

@@ -164,7 +164,7 @@ namespace DLLErrorRepairCommon.ViewModels
             var shiftSchedules = new System.Collections.Generic.List<ShiftSchedule>();
             var shiftSchedule = new ShiftSchedule
             {
-                StartDate = DateTime.Now,
+                StartDate = DateTime.Today,
                 EndDate = DateTime.Now.AddDays(31),
             };
             shiftSchedule.Times.Add(new ReservationTimeSpan { Time = TimeSpan.Parse("09:00"), MaxCount = 2 });
@@ -301,8 +301,12 @@ namespace DLLErrorRepairCommon.ViewModels
                 IsLoading = true;
                 try
                 {
-                    InitReservationData();
-                    LoadReseredData();
+                    // The collections change under the lock that their bound views take.
+                    lock (this)
+                    {
+                        InitReservationData();
+                        LoadReseredData();
+                    }
                 }
                 catch { }
                 IsLoading = false;
@@ -379,14 +383,15 @@ namespace DLLErrorRepairCommon.ViewModels
                 var oldDate = SelectedReservationDate;
                 var oldTime = oldDate.SelectedTime;
                 //更新数据的同时检查，以防数据更新导致预约时间发生了变化，但是界面并没有重新加载数据
-                InitReservationData();
+                lock (this) InitReservationData();
 
                 if (RemainingReservationCount <= 0)
                 {
-                    new ExpertServicesBuyMsgWindow
+                    // This runs on a pool thread; the window is made and shown on the UI thread.
+                    CamoryUI.CUI.CheckInvokeOnUI(() => new ExpertServicesBuyMsgWindow
                     {
                         Owner = CamoryUI.CUI.GetAcitveWindow(),
-                    }.ShowDialog();
+                    }.ShowDialog());
                     return;
                 }
 
@@ -437,7 +442,7 @@ namespace DLLErrorRepairCommon.ViewModels
                     {
                         // A failure refreshing the list does not stop the success notice or the
                         // tab switch.
-                        LoadReseredData();
+                        lock (this) LoadReseredData();
                     }
                     catch { }
 
@@ -452,7 +457,7 @@ namespace DLLErrorRepairCommon.ViewModels
             }
             catch
             {
-
+                CamoryUI.CUI.ShowErrorMessageBox("糟糕，提交失败了，请联系人工客服！");
             }
         }
     }
