@@ -304,7 +304,15 @@ namespace EasyPay
                 {
                     XmlSerializer xmlSerializer = new XmlSerializer(typeof(CouponsConfig));
 
-                    couponsConfig = (CouponsConfig)xmlSerializer.Deserialize(stream);
+                    try
+                    {
+                        couponsConfig = (CouponsConfig)xmlSerializer.Deserialize(stream);
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        // A truncated file or an error page is read as no coupon file.
+                        return null;
+                    }
                 }
             }
             else

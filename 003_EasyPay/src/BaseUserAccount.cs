@@ -402,7 +402,7 @@ namespace EasyPay
 
             if (Privileges.Count() != 0)
             {
-                var tmp = UserAccountHelper.DefaultAccount.Privileges.OrderByDescending(v => v.DigitalPrice);
+                var tmp = Privileges.OrderByDescending(v => v.DigitalPrice);
                 Privileges = tmp.ToArray();
             }
         }

@@ -31,6 +31,12 @@ namespace EasyPay.Utils
             Start(ref qhTimer, end, remaining => QHCountdownTask?.Invoke(remaining));
         }
 
+        /// <summary> 停止 360 挽留弹窗的倒计时 </summary>
+        public static void QHStopTimer()
+        {
+            qhTimer?.Stop();
+        }
+
         private static void Start(ref DispatcherTimer current, DateTime end, Action<TimeSpan> report)
         {
             current?.Stop();

@@ -54,7 +54,7 @@ namespace EasyPay.View
                 // Once this is set, any later failure, such as a duplicate key, still returns true
                 // with the entries read so far.
                 regionDict = new Dictionary<string, string>();
-                StreamReader sr = new StreamReader(s.Stream);
+                using StreamReader sr = new StreamReader(s.Stream);
 
                 while (!sr.EndOfStream)
                 {

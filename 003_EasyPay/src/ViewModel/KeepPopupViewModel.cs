@@ -35,11 +35,13 @@ namespace EasyPay.ViewModel
         public KeepPopupViewModel()
         {
             var couponsConfig = CouponsConfig.GetInstance();
-            couponsConfig.CouponsStatusChanged += () =>
+            // Kept so that closing the dialog can detach it from the shared config.
+            couponsStatusChanged = () =>
             {
                 UpdateCouponsForSelectedPurchaseItem(SelectedPurchaseItem);
                 UpdateProductDiscountInformation();
             };
+            couponsConfig.CouponsStatusChanged += couponsStatusChanged;
 
             // CanPickupCoupons gates the pickup button; PickupCoupons raises CanExecuteChanged
             // afterwards so the button re-reads CanBePickup.
@@ -50,6 +52,8 @@ namespace EasyPay.ViewModel
             AliPayCommand = new RelayCommand(OnAliPay);
             WechatCommand = new RelayCommand(OnWechat);
         }
+
+        private readonly Action couponsStatusChanged;
 
         /// <summary>
         /// 结束更新商品优惠信息
@@ -411,9 +415,11 @@ namespace EasyPay.ViewModel
         /// <param name="purchaseContent"></param>
         private void DefaultAccount_VipPurchased(int amount, string unit, int kind, string channel, string orderNo, bool suc, string source, bool isRenewal, string purchaseContent)
         {
-            // The handler detaches itself before closing. Any VipPurchased event closes the
+            // The handlers detach themselves before closing. Any VipPurchased event closes the
             // dialog; the success flag and the other arguments are not checked.
             UserAccountHelper.DefaultAccount.VipPurchased -= DefaultAccount_VipPurchased;
+            UserAccountHelper.DefaultAccount.CurrentLoginStatusChanged -= DefaultAccount_CurrentLoginStatusChanged;
+            CouponsConfig.GetInstance().CouponsStatusChanged -= couponsStatusChanged;
             CloseAction.Invoke();
         }
         /// <summary>
@@ -432,6 +438,7 @@ namespace EasyPay.ViewModel
             CloseAction?.Invoke();
             UserAccountHelper.DefaultAccount.CurrentLoginStatusChanged -= DefaultAccount_CurrentLoginStatusChanged;
             UserAccountHelper.DefaultAccount.VipPurchased -= DefaultAccount_VipPurchased;
+            CouponsConfig.GetInstance().CouponsStatusChanged -= couponsStatusChanged;
             // Signed-out or non-VIP users see the week-VIP dialog after this one closes, but only
             // on the put platform, with test role "b" and a signing config present.
             if (UserAccountHelper.DefaultAccount.User == null || !UserAccountHelper.DefaultAccount.User.IsVIP)
@@ -577,7 +584,7 @@ namespace EasyPay.ViewModel
             }
             catch (Exception)
             {
-
+                IsShowProgressBar = false;
             }
         }
 

@@ -206,6 +206,7 @@ namespace EasyPay.ViewModel
             if (((int)CountDownTime) <= 0)
             {
                 Result = false;
+                CancelEventRegistration();
                 CancelCountDown();
                 this.CloseAction?.Invoke();
             }
@@ -273,7 +274,7 @@ namespace EasyPay.ViewModel
             try
             {
                 //取消倒计时的显示
-                CountdownHelper.QHStartTimer();
+                CountdownHelper.QHStopTimer();
                 // Unsubscribing keeps later ticks from invoking CloseAction again. Exceptions here
                 // are swallowed.
                 CountdownHelper.QHCountdownTask -= CountdownHelper_CountdownTask;
@@ -289,7 +290,11 @@ namespace EasyPay.ViewModel
         private void CancelEventRegistration()
         {
             UserAccountHelper.DefaultAccount.CurrentLoginStatusChanged -= DefaultAccount_CurrentLoginStatusChanged;
+            // The dialog is done, so its trade pollers stop too.
+            cancellationTokenSource.Cancel();
         }
+
+        private readonly System.Threading.CancellationTokenSource cancellationTokenSource = new System.Threading.CancellationTokenSource();
 
         private void DefaultAccount_CurrentLoginStatusChanged(LoginStatus obj)
         {
@@ -420,12 +425,12 @@ namespace EasyPay.ViewModel
                                        AliQrcode = QRCodeHelper.Code(result.SuccessMessage, 5, 8);
                                    if (LoginType.Wechat == loginType)
                                    {
-                                       wxQrcodeLoading = false;
+                                       WxQrcodeLoading = false;
                                    }
                                    else
                                    {
 
-                                       this.aliQrcodeLoading = false;
+                                       this.AliQrcodeLoading = false;
                                    }
                                }
                                QueryTradeStatus(loginType, result.PurchaseOrder, SelectedPurchaseItem);
@@ -503,10 +508,11 @@ namespace EasyPay.ViewModel
             else
             {
                 // Polls once per second. It stops when the order is marked reported, by this loop
-                // or by the SDK path, or once the trade status reports success.
+                // or by the SDK path, once the trade status reports success, or when the dialog is
+                // done.
                 Task.Run(async () =>
                 {
-                    while (true)
+                    while (!cancellationTokenSource.IsCancellationRequested)
                     {
                         await Task.Delay(1000);
                         //判断是否已经订阅成功了
@@ -539,9 +545,8 @@ namespace EasyPay.ViewModel
                                         if (!codeModel.IsReported)
                                         {
                                             var account = (BaseUserAccount)UserAccountHelper.DefaultAccount;
-                                            // The cast applies before the multiply, so RealPrice
-                                            // "19" reports 1900 and "19.9" would also report 1900.
-                                            account.NotifyPurchased((int)RealPrice * 100, "CNY",
+                                            // Yuan to fen: RealPrice "19.9" reports 1990.
+                                            account.NotifyPurchased((int)((decimal)RealPrice * 100), "CNY",
                                                 (int)item.VIPType, "QH360LY", tradeNo, true);
 
                                             codeModel.IsReported = true;
@@ -550,7 +555,11 @@ namespace EasyPay.ViewModel
                                     }
                                 }
 
-                                CloseAction?.Invoke();
+                                System.Windows.Application.Current.Dispatcher.Invoke(() =>
+                                {
+                                    Result = true;
+                                    this.CloseAction?.Invoke();
+                                });
                             }
 
                             // Polling ends after a success status even when the user is not yet a

@@ -80,6 +80,13 @@ namespace Enterprise.Tests.EasyPayPart
             Assert.Equal(PrivilegeCategory.SVIP, Account.Privileges[0].Category);
             Assert.Equal("ai_times", Assert.Single(UserAccountHelper.OnceDaysPrices).Key);
             Assert.Equal("199", (await Account.GetMaxPrivilegeItem("svip_forever")).OriginalPrice);
+
+            // Another account sorts its own price list again, not the default account's.
+            var other = new NationUserAccount();
+            Assert.True(await other.GetAllPrivilegeItem());
+            PrivilegeItem first = other.Privileges[0];
+            other.AgainToPriceSort();
+            Assert.Same(first, other.Privileges[0]);
         }
 
         [Fact]
@@ -161,6 +168,20 @@ namespace Enterprise.Tests.EasyPayPart
                 Assert.True(ActivityHelp.Is618ActivityGroupB);
                 Assert.False(ActivityHelp.Is618ActivityGroupD);
                 Assert.Equal(50, ActivityHelp.GroupA618_ThresholdAmount);
+
+                // An error page in place of the coupon file reads as no coupon file.
+                string coupon = System.IO.Path.Combine(server.DataFolder, "files", "PDFConvert-Coupon-EvritraIntermodal_V5_0.xml");
+                string file = System.IO.File.ReadAllText(coupon);
+                System.IO.File.WriteAllText(coupon, "<html>busy</html>");
+                try
+                {
+                    ActivityHelp.PopUpEventNotificationsShow();
+                    Assert.Null(ActivityHelp.CouponsConfig);
+                }
+                finally
+                {
+                    System.IO.File.WriteAllText(coupon, file);
+                }
             }
             finally
             {

@@ -233,6 +233,8 @@ namespace EasyPay.ViewModel.LYRetainView
             LeftPrice = (double.Parse(priceModel.orginPrice) - double.Parse(Discounts)).ToString();
             UserAccountHelper.DefaultAccount.AgainToPriceSort();
             SelectedPurchaseItem = CreatePurchaseItem(vipitem);
+            // A user already logged in gets the QR code now that the purchase item exists.
+            PriceSelectionChange();
 
         }
 
@@ -289,12 +291,14 @@ namespace EasyPay.ViewModel.LYRetainView
             return null;
         }
         /// <summary>
-        /// Handlers are detached before closing so the long-lived account and countdown sources
-        /// stop calling into this instance. Result false marks the dialog as dismissed.
+        /// Handlers are detached and the trade pollers stopped before closing so the long-lived
+        /// account and countdown sources stop calling into this instance. Result false marks the
+        /// dialog as dismissed.
         /// </summary>
         private void OnClose()
         {
             CancelEventRegistration();
+            cancellationTokenSource.Cancel();
             Result = false;
             CloseAction?.Invoke();
         }
@@ -488,6 +492,7 @@ namespace EasyPay.ViewModel.LYRetainView
         }
         public void Close(bool isPay)
         {
+            CancelEventRegistration();
             cancellationTokenSource.Cancel();
             // Marshalled to the UI thread because this is reached from the payment callback.
             Application.Current.Dispatcher.Invoke(() =>
@@ -571,15 +576,15 @@ namespace EasyPay.ViewModel.LYRetainView
         }
 
         /// <summary>
-        /// Polls once per second on a thread-pool thread with no cancellation. The loop ends only
-        /// when the cached entry is marked reported or the trade status is Success. Reusing a
-        /// cached QR code starts another poller for the same order.
+        /// Polls once per second on a thread-pool thread. The loop ends when the cached entry is
+        /// marked reported, the trade status is Success, or the dialog closes. Reusing a cached QR
+        /// code starts another poller for the same order.
         /// </summary>
         private void QueryTradeStatus(LoginType payWay, string tradeNo, PurchaseItem item)
         {
             Task.Run(async () =>
             {
-                while (true)
+                while (!cancellationTokenSource.IsCancellationRequested)
                 {
                     await Task.Delay(1000);
                     var isReportPayResult = NationUserAccount.QRCodes.FirstOrDefault(x => x.PayResult.PurchaseOrder == tradeNo);
@@ -615,7 +620,7 @@ namespace EasyPay.ViewModel.LYRetainView
                                     }
                                 }
 
-                                CloseAction?.Invoke();
+                                Close(true);
                             }
                             // Polling stops after the first Success status even when the refreshed
                             // user is not VIP; in that case the dialog stays open.
