@@ -686,7 +686,7 @@ namespace EasyPay.ViewModel
                 // string, and the key must match StoreID as well. The amount is sent in cents, so
                 // 199 becomes 19900.
                 var currentPurchaseItem = UserAccountHelper.DefaultAccount.Privileges.FirstOrDefault(v => v.Price == purchaseItem.Price.TrimStart('¥') && v.Key == purchaseItem.StoreID);
-                (UserAccountHelper.DefaultAccount as BaseUserAccount).NotifyPurchased((int)(currentPurchaseItem.DigitalPrice * 100), "CNY", currentPurchaseItem.VIPType.GetValueOrDefault(), PayChannel, PurchaseOrder, true);
+                (UserAccountHelper.DefaultAccount as BaseUserAccount).NotifyPurchased((int)((decimal)currentPurchaseItem.DigitalPrice * 100), "CNY", currentPurchaseItem.VIPType.GetValueOrDefault(), PayChannel, PurchaseOrder, true);
             }
         }
 

@@ -290,8 +290,10 @@ namespace EasyPay.ViewModel
         private void CancelEventRegistration()
         {
             UserAccountHelper.DefaultAccount.CurrentLoginStatusChanged -= DefaultAccount_CurrentLoginStatusChanged;
-            // The dialog is done, so its trade pollers stop too.
+            // The dialog is done, so its trade pollers stop and the 360 SDK's pay event no longer
+            // reaches it.
             cancellationTokenSource.Cancel();
+            Sdk360PayHelper.PayStatusChanged -= _360SDKTool.Sdk360PayHelper_PayStatusChanged;
         }
 
         private readonly System.Threading.CancellationTokenSource cancellationTokenSource = new System.Threading.CancellationTokenSource();

@@ -484,7 +484,7 @@ namespace EasyPay.ViewModel.LYRetainView
                 // AI-category items set PurchaseContent to "4" before the report, so the report
                 // goes out with that value.
                 if (privilegeItem.Category == TorlaVex.Common.Enums.PrivilegeCategory.AI) local_account.PurchaseContent = "4";
-                local_account.NotifyPurchased((int)(privilegeItem.DiscountPrice * 100), "CNY",
+                local_account.NotifyPurchased((int)((decimal)privilegeItem.DiscountPrice * 100), "CNY",
                     LyPayHelp.PrivilegeItemTransLYItem(privilegeItem), UserAccountHelper.CurrentPlatform.ToString(),
                     orderNo, true);
                 Close(true);
