@@ -74,7 +74,7 @@ namespace CamoryUI
             }
             if (_lang == null)
             {
-                _lang = new ResourceDictionary { Source = new Uri("pack://application:,,,/CamoryUI;component/src/Lang/zh-CN.xaml") };
+                _lang = new ResourceDictionary { Source = new Uri("pack://application:,,,/CamoryUI;component/Lang/zh-CN.xaml") };
             }
             return _lang[key] as string ?? key;
         }
