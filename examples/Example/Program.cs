@@ -55,7 +55,7 @@ namespace Example
                 deviceLogin.Wait(10000);
                 Console.WriteLine($"Device login {AccountHelper.Instance.DeviceAccount.Id}: VIP {AccountHelper.Instance.DeviceAccount.IsVip}, edition VIP {AccountHelper.Instance.isVip}, expires {AccountHelper.Instance.VipExpired:yyyy-MM-dd}");
 
-                // 001: the A/B groups from the remote config and the platform's price override
+                // DLLErrorRepairCommon: the A/B groups from the remote config and the platform's price override
                 DLLErrorRepairCommon.Configs.AppSettings.Default.Platform = DataServicesPlatform.QH360;
                 var abTest = new DLLErrorRepairCommon.ABTest.ABTest();
                 abTest.ABRouleConfig();
