@@ -26,16 +26,16 @@ namespace Example
                 Environment.SetEnvironmentVariable(name, Directory.CreateDirectory(Path.Combine(folder, name)).FullName);
             using (AppServer server = AppServer.Start())
             {
-                // 005: the per-user settings file
+                // GlobalConfig: the per-user settings file
                 var userConfig = GlobalConfig.GlobalConfig.PDFConverterConfig.UserConfig;
                 Console.WriteLine($"Settings file: {GlobalConfig.GlobalConfig.GetConfigFilePath()}");
                 Console.WriteLine($"Watermark: {userConfig.WatermarkConfig.Content}, CAJ conversions: {userConfig.CajConversionTimes}");
                 userConfig.CajConversionTimes++;
                 Console.WriteLine($"CAJ conversions after one more: {userConfig.CajConversionTimes}");
-                // 007: the repair download URL
+                // RepairCore.Config: the repair download URL
                 Console.WriteLine($"DLL repair download: {RepairGlobalConfig.Instance.DllRepairDownloadUrl}");
 
-                // 004: price list, device login, a WeChat QR order and its status
+                // TorlaVex.ServerCommunicate: price list, device login, a WeChat QR order and its status
                 var manager = new ServerCommunicateManager("2021000", "com.example.dllrepair", server.Salt, "1001", "2002", "", "1.0.9.3");
                 foreach (var price in manager.GetPrivileges("vip_month", "vip_year"))
                     Console.WriteLine($"Price {price.FunctionId}: {price.FormatterPrice} -> {price.FormatterDiscountPrice} ({price.Category})");
@@ -45,7 +45,7 @@ namespace Example
                 order.UpdateStatusAsync().Wait();
                 Console.WriteLine($"WeChat order {order.TradeNo} ({order.QRcode}): {order.TradeStatus}");
 
-                // 002 with 010: the no-login edition's device login and its VIP state
+                // DLLRepairNoLogin with TorlaVex.Account: the no-login edition's device login and its VIP state
                 AccountManager.Instance.ServerCommunicate = manager;
                 AccountManager.Instance.DeviceId = "example-device";
                 AccountHelper.Instance.PackageChannel = DataServicesPlatform.QH360;
@@ -64,7 +64,7 @@ namespace Example
                     $"week VIP {EasyPay.UserAccountHelper.WeekVipTestRole}, no-login {EasyPay.UserAccountHelper.ABNoLogin}");
                 Console.WriteLine($"Retention price on QH360: {EasyPay.UserAccountHelper.OtherPriceModel?.retain?.price} (was {EasyPay.UserAccountHelper.OtherPriceModel?.retain?.orginPrice})");
 
-                // 003: the payment module: device-code login, the price list and a WeChat QR purchase
+                // EasyPay: the payment module: device-code login, the price list and a WeChat QR purchase
                 EasyPay.AccountConfig.Lantanex_AUTH_PackageName = "com.example.dllrepair";
                 EasyPay.AccountConfig.Lantanex_AUTH_Salt = server.Salt;
                 EasyPay.UserAccountHelper.ABNoLogin = "b";
@@ -79,7 +79,7 @@ namespace Example
                 Console.WriteLine($"EasyPay order {payment.PurchaseOrder}: pay {payment.PayAmount} at {payment.SuccessMessage}, " +
                     $"status {EasyPay.Utils.TradeHelper.QueryTradeStatusAsync(EasyPay.Enums.LoginType.Wechat, payment.PurchaseOrder, null).Result}");
 
-                // 006: a launch report and a page event, as the receiver gets them. Off Windows the
+                // ZenveTor: a launch report and a page event, as the receiver gets them. Off Windows the
                 // device reader's first read (WMI) throws; later reads give an empty device.
                 ZenveTorManager.ExceptionAction = e => Console.WriteLine("Telemetry error: " + e.Message);
                 try { _ = LocalInfoReader.Instance; } catch (PlatformNotSupportedException) { }

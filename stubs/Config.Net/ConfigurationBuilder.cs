@@ -1,5 +1,5 @@
 // Stand-in for the Config.Net library, which no registry here serves: only the members that
-// 005 GlobalConfig calls. An interface is built as a proxy whose properties read and write keys of
+// GlobalConfig calls. An interface is built as a proxy whose properties read and write keys of
 // a store; a property typed as another interface groups its keys under its name ("Parent.Key").
 using System;
 using System.Collections.Concurrent;
