@@ -122,19 +122,16 @@ namespace DLLErrorRepairCommon.ABTest
                 // failure is only written to the console, and assignment does not run for that
                 // attempt.
                 using HttpWebResponse respone = (HttpWebResponse)HttpWebRequest.Create(url).GetResponse();
-                long totalBytes = respone.ContentLength;
                 using Stream st = respone.GetResponseStream();
                 // FileMode.Create truncates the previous copy as soon as the response is open.
                 using Stream so = new FileStream(locationPath, FileMode.Create);
 
-                long totalDownloadedByte = 0;
                 byte[] by = new byte[1024 * 2];
-                int osize = st.Read(by, 0, (int)by.Length);
+                int osize = st.Read(by, 0, by.Length);
                 while (osize > 0)
                 {
-                    totalDownloadedByte = osize + totalDownloadedByte;
                     so.Write(by, 0, osize);
-                    osize = st.Read(by, 0, (int)by.Length);
+                    osize = st.Read(by, 0, by.Length);
                 }
                 so.Close();
                 st.Close();
@@ -224,267 +221,267 @@ namespace DLLErrorRepairCommon.ABTest
 
         public string analyticalData(string textContent,string fileName)
         {
-            string taeName = "a";
+            string roleName = "a";
             try
             {
                 // A null result, as from the JSON literal null, makes ContainsKey throw, and the
                 // catch then reports "a".
-                Dictionary<object, object> dicTonyObj = JsonConvert.DeserializeObject<Dictionary<object, object>>(textContent);
+                Dictionary<object, object> dicConfig = JsonConvert.DeserializeObject<Dictionary<object, object>>(textContent);
                 // Each block needs both the config key and the matching file name, so one call
                 // assigns at most one test. If the key is missing, no branch runs, "a" is
                 // returned, and nothing is written or handed to UserAccountHelper.
-                if (dicTonyObj.ContainsKey("abUserRole") && fileName.Equals(userRoleFileName))
+                if (dicConfig.ContainsKey("abUserRole") && fileName.Equals(userRoleFileName))
                 {
-                    dicTonyObj.TryGetValue("abUserRole", out object IGetConfig);
+                    dicConfig.TryGetValue("abUserRole", out object config);
                     // This round-trips the value through JSON to turn the untyped object into an
                     // ABTestModel.
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
-                if (dicTonyObj.ContainsKey("abPDFEdit") && fileName.Equals(PDFEditRoleName))
+                if (dicConfig.ContainsKey("abPDFEdit") && fileName.Equals(PDFEditRoleName))
                 {
 
-                    dicTonyObj.TryGetValue("abPDFEdit", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("abPDFEdit", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
                 /* 
                  *TransTest
                  */
-                if (dicTonyObj.ContainsKey("abTransAPIRole") && fileName.Equals(TransAPIRoleName))
+                if (dicConfig.ContainsKey("abTransAPIRole") && fileName.Equals(TransAPIRoleName))
                 {
-                    dicTonyObj.TryGetValue("abTransAPIRole", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("abTransAPIRole", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
                 /* 
                 *双十一
                 */
-                if (dicTonyObj.ContainsKey("doubleEleven") && fileName.Equals(DoubleElevenName))
+                if (dicConfig.ContainsKey("doubleEleven") && fileName.Equals(DoubleElevenName))
                 {
-                    dicTonyObj.TryGetValue("doubleEleven", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("doubleEleven", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
 
                 /* 
                  *  试用
                  */
-                if (dicTonyObj.ContainsKey("abTrialRole") && fileName.Equals(TrialRoleName))
+                if (dicConfig.ContainsKey("abTrialRole") && fileName.Equals(TrialRoleName))
                 {
-                    dicTonyObj.TryGetValue("abTrialRole", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("abTrialRole", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
                 /* 
                  *  周年庆
                  */
-                if (dicTonyObj.ContainsKey("anniversaryRole") && fileName.Equals(AnniversaryRoleName))
+                if (dicConfig.ContainsKey("anniversaryRole") && fileName.Equals(AnniversaryRoleName))
                 {
-                    dicTonyObj.TryGetValue("anniversaryRole", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("anniversaryRole", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
 
                 /* 
                  *  AB测试1元会员
                  */
-                if (dicTonyObj.ContainsKey("abLYOneDayVipRole") && fileName.Equals(LYOneDayVipRoleName))
+                if (dicConfig.ContainsKey("abLYOneDayVipRole") && fileName.Equals(LYOneDayVipRoleName))
                 {
-                    dicTonyObj.TryGetValue("abLYOneDayVipRole", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("abLYOneDayVipRole", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
                 /* 
                  *  1元会员-VIP测试
                  */
-                if (dicTonyObj.ContainsKey("abNewLYOneDayVipRole") && fileName.Equals(NewLYOneDayVipRoleName))
+                if (dicConfig.ContainsKey("abNewLYOneDayVipRole") && fileName.Equals(NewLYOneDayVipRoleName))
                 {
-                    dicTonyObj.TryGetValue("abNewLYOneDayVipRole", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("abNewLYOneDayVipRole", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
                 /* 
                  *  618永久VIP-价格测试
                  */
-                if (dicTonyObj.ContainsKey("abLYPriceTestRole") && fileName.Equals(LYPriceTestRoleName))
+                if (dicConfig.ContainsKey("abLYPriceTestRole") && fileName.Equals(LYPriceTestRoleName))
                 {
-                    dicTonyObj.TryGetValue("abLYPriceTestRole", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("abLYPriceTestRole", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
                 /* 
                  *  支付宝-年度订阅1111会员价格-AB测试
                  */
-                if (dicTonyObj.ContainsKey("abAlipaySubscriptionTestRole") && fileName.Equals(AlipaySubscriptionTestRoleName))
+                if (dicConfig.ContainsKey("abAlipaySubscriptionTestRole") && fileName.Equals(AlipaySubscriptionTestRoleName))
                 {
-                    dicTonyObj.TryGetValue("abAlipaySubscriptionTestRole", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("abAlipaySubscriptionTestRole", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
                 /* 
                  *  618活动中的几个地方的测试
                  */
-                if (dicTonyObj.ContainsKey("abLY618ActivityTestRole") && fileName.Equals(LY618ActivityTestRoleName))
+                if (dicConfig.ContainsKey("abLY618ActivityTestRole") && fileName.Equals(LY618ActivityTestRoleName))
                 {
-                    dicTonyObj.TryGetValue("abLY618ActivityTestRole", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("abLY618ActivityTestRole", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
                 /* 
                  *  盲盒活动用户分组测试
                  */
-                if (dicTonyObj.ContainsKey("abBlindBoxActivityTestRole") && fileName.Equals(BlindBoxActivityTestRoleName))
+                if (dicConfig.ContainsKey("abBlindBoxActivityTestRole") && fileName.Equals(BlindBoxActivityTestRoleName))
                 {
-                    dicTonyObj.TryGetValue("abBlindBoxActivityTestRole", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("abBlindBoxActivityTestRole", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
                 /* 
                 * 转换次数限制
                 */
-                if (dicTonyObj.ContainsKey("abQH360ConvertLimitNumTestRole") && fileName.Equals(QH360ConvertLimitNumTestRoleName))
+                if (dicConfig.ContainsKey("abQH360ConvertLimitNumTestRole") && fileName.Equals(QH360ConvertLimitNumTestRoleName))
                 {
-                    dicTonyObj.TryGetValue("abQH360ConvertLimitNumTestRole", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("abQH360ConvertLimitNumTestRole", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
                 /* 
                  * 转换预览页上方广告位
                  */
-                if (dicTonyObj.ContainsKey("abConversionPreviewTestRole") && fileName.Equals(ConversionPreviewTestRoleName))
+                if (dicConfig.ContainsKey("abConversionPreviewTestRole") && fileName.Equals(ConversionPreviewTestRoleName))
                 {
-                    dicTonyObj.TryGetValue("abConversionPreviewTestRole", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("abConversionPreviewTestRole", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
                 /* 
                   * 转换结果页上下方广告位
                   */
-                if (dicTonyObj.ContainsKey("abConversionResultPreviewTestRole") && fileName.Equals(ConversionResultPreviewTestRoleName))
+                if (dicConfig.ContainsKey("abConversionResultPreviewTestRole") && fileName.Equals(ConversionResultPreviewTestRoleName))
                 {
-                    dicTonyObj.TryGetValue("abConversionResultPreviewTestRole", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("abConversionResultPreviewTestRole", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
-                if (dicTonyObj.ContainsKey("abIsLimitedTimeBuyPermanentVip") && fileName.Equals(IsLimitedTimeBuyPermanentVip))
+                if (dicConfig.ContainsKey("abIsLimitedTimeBuyPermanentVip") && fileName.Equals(IsLimitedTimeBuyPermanentVip))
                 {
-                    dicTonyObj.TryGetValue("abIsLimitedTimeBuyPermanentVip", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("abIsLimitedTimeBuyPermanentVip", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
                 /* 
                * 周订阅会员权限测试
                */
-                if (dicTonyObj.ContainsKey("abWeekSubscribeVipTestRole") && fileName.Equals(WeekVipTestRoleName))
+                if (dicConfig.ContainsKey("abWeekSubscribeVipTestRole") && fileName.Equals(WeekVipTestRoleName))
                 {
-                    dicTonyObj.TryGetValue("abWeekSubscribeVipTestRole", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("abWeekSubscribeVipTestRole", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
                 /*
                  * 会员权限测试
                  */
-                if (dicTonyObj.ContainsKey("abQuarterlyAnnualVipTestRole") && fileName.Equals(QuarterlyAnnualVipTestRoleName))
+                if (dicConfig.ContainsKey("abQuarterlyAnnualVipTestRole") && fileName.Equals(QuarterlyAnnualVipTestRoleName))
                 {
-                    dicTonyObj.TryGetValue("abQuarterlyAnnualVipTestRole", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("abQuarterlyAnnualVipTestRole", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
                 /* 
                * 免费使用时长到期试用者弹窗优化
                */
-                if (dicTonyObj.ContainsKey("abIsPopFreeTimeRunOutTip") && fileName.Equals(IsPopFreeTimeRunOutTip))
+                if (dicConfig.ContainsKey("abIsPopFreeTimeRunOutTip") && fileName.Equals(IsPopFreeTimeRunOutTip))
                 {
-                    dicTonyObj.TryGetValue("abIsPopFreeTimeRunOutTip", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("abIsPopFreeTimeRunOutTip", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
-                if (dicTonyObj.ContainsKey("abUninstallCoupons") && fileName.Equals(UninstallCoupons))
+                if (dicConfig.ContainsKey("abUninstallCoupons") && fileName.Equals(UninstallCoupons))
                 {
-                    dicTonyObj.TryGetValue("abUninstallCoupons", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("abUninstallCoupons", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
 
 
 
-                if (dicTonyObj.ContainsKey("abNewVipWindow") && fileName.Equals(NewVipWindow))
+                if (dicConfig.ContainsKey("abNewVipWindow") && fileName.Equals(NewVipWindow))
                 {
-                    dicTonyObj.TryGetValue("abNewVipWindow", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("abNewVipWindow", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
-                if (dicTonyObj.ContainsKey("abGiftAccelerator") && fileName.Equals(GiftAccelerator))
+                if (dicConfig.ContainsKey("abGiftAccelerator") && fileName.Equals(GiftAccelerator))
                 {
-                    dicTonyObj.TryGetValue("abGiftAccelerator", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("abGiftAccelerator", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
-                if (dicTonyObj.ContainsKey("abDirectEnterVip") && fileName.Equals(DirectEnterVip))
+                if (dicConfig.ContainsKey("abDirectEnterVip") && fileName.Equals(DirectEnterVip))
                 {
-                    dicTonyObj.TryGetValue("abDirectEnterVip", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("abDirectEnterVip", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
-                if (dicTonyObj.ContainsKey("abNoLogin") && fileName.Equals(NoLogin))
+                if (dicConfig.ContainsKey("abNoLogin") && fileName.Equals(NoLogin))
                 {
-                    dicTonyObj.TryGetValue("abNoLogin", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("abNoLogin", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
-                if (dicTonyObj.ContainsKey("abHWOneTimeFree") && fileName.Equals(HWOneTimeFree))
+                if (dicConfig.ContainsKey("abHWOneTimeFree") && fileName.Equals(HWOneTimeFree))
                 {
-                    dicTonyObj.TryGetValue("abHWOneTimeFree", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("abHWOneTimeFree", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
-                if (dicTonyObj.ContainsKey("abBackhaulTiming") && fileName.Equals(BackhaulTiming))
+                if (dicConfig.ContainsKey("abBackhaulTiming") && fileName.Equals(BackhaulTiming))
                 {
-                    dicTonyObj.TryGetValue("abBackhaulTiming", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("abBackhaulTiming", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
-                if (dicTonyObj.ContainsKey("abBackhaulRatio") && fileName.Equals(BackhaulRatio))
+                if (dicConfig.ContainsKey("abBackhaulRatio") && fileName.Equals(BackhaulRatio))
                 {
-                    dicTonyObj.TryGetValue("abBackhaulRatio", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("abBackhaulRatio", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
-                if (dicTonyObj.ContainsKey("abNewVIP") && fileName.Equals(ABNewVIPRatio))
+                if (dicConfig.ContainsKey("abNewVIP") && fileName.Equals(ABNewVIPRatio))
                 {
-                    dicTonyObj.TryGetValue("abNewVIP", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("abNewVIP", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
-                if (dicTonyObj.ContainsKey("abNewVIPSEM") && fileName.Equals(ABNewVIPSEMRatio))
+                if (dicConfig.ContainsKey("abNewVIPSEM") && fileName.Equals(ABNewVIPSEMRatio))
                 {
-                    dicTonyObj.TryGetValue("abNewVIPSEM", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("abNewVIPSEM", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
-                if (dicTonyObj.ContainsKey("abDLLNewVIPSEM") && fileName.Equals(ABDllNewVIPSEMRatio))
+                if (dicConfig.ContainsKey("abDLLNewVIPSEM") && fileName.Equals(ABDllNewVIPSEMRatio))
                 {
-                    dicTonyObj.TryGetValue("abDLLNewVIPSEM", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("abDLLNewVIPSEM", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
-                if (dicTonyObj.ContainsKey("abDLLQHLYThem") && fileName.Equals(ABDllLYThemRatio))
+                if (dicConfig.ContainsKey("abDLLQHLYThem") && fileName.Equals(ABDllLYThemRatio))
                 {
-                    dicTonyObj.TryGetValue("abDLLQHLYThem", out object IGetConfig);
-                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                    taeName = roleAssignments(model, fileName);
+                    dicConfig.TryGetValue("abDLLQHLYThem", out object config);
+                    ABTestModel model = JsonConvert.DeserializeObject<ABTestModel>(JsonConvert.SerializeObject(config));
+                    roleName = roleAssignments(model, fileName);
                 }
 
             }
             catch (Exception ex)
             {
                 // Any failure, including invalid JSON, is reported as the default group.
-                taeName = "a";
+                roleName = "a";
                 Console.WriteLine(ex.Message);
             }
 
-            return taeName;
+            return roleName;
         }
 
         public string roleAssignments(ABTestModel model, string fileName)
@@ -812,7 +809,7 @@ namespace DLLErrorRepairCommon.ABTest
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
             return userRole;
@@ -894,17 +891,14 @@ namespace DLLErrorRepairCommon.ABTest
             try
             {
                 using HttpWebResponse respone = (HttpWebResponse)HttpWebRequest.Create(price_url).GetResponse();
-                long totalBytes = respone.ContentLength;
                 using Stream st = respone.GetResponseStream();
                 using Stream so = new FileStream(dynamicLocationPath, FileMode.Create);
-                long totalDownloadedByte = 0;
                 byte[] by = new byte[1024 * 2];
-                int osize = st.Read(by, 0, (int)by.Length);
+                int osize = st.Read(by, 0, by.Length);
                 while (osize > 0)
                 {
-                    totalDownloadedByte = osize + totalDownloadedByte;
                     so.Write(by, 0, osize);
-                    osize = st.Read(by, 0, (int)by.Length);
+                    osize = st.Read(by, 0, by.Length);
                 }
                 so.Close();
                 st.Close();
@@ -928,15 +922,15 @@ namespace DLLErrorRepairCommon.ABTest
         {
             // There is no try/catch here. Invalid JSON propagates, and when this is called from
             // DynamicPriceDown it is caught and logged there.
-            Dictionary<object, object> dicTonyObj = JsonConvert.DeserializeObject<Dictionary<object, object>>(textContent);
-            if (dicTonyObj != null)
+            Dictionary<object, object> dicConfig = JsonConvert.DeserializeObject<Dictionary<object, object>>(textContent);
+            if (dicConfig != null)
             {
                 // A missing key leaves the out value null. That serializes to "null" and
                 // deserializes back to null, so the model is cleared rather than kept.
-                dicTonyObj.TryGetValue("ab360SEMPrice", out object IGetConfig);
-                EasyPay.UserAccountHelper.PriceModel = JsonConvert.DeserializeObject<EasyPay.ABPriceTestModel>(JsonConvert.SerializeObject(IGetConfig));
-                dicTonyObj.TryGetValue("ab360SEMPrice_old", out object IGetConfig_old);
-                EasyPay.UserAccountHelper.PriceModel_old = JsonConvert.DeserializeObject<EasyPay.ABPriceTestModel>(JsonConvert.SerializeObject(IGetConfig_old));
+                dicConfig.TryGetValue("ab360SEMPrice", out object config);
+                EasyPay.UserAccountHelper.PriceModel = JsonConvert.DeserializeObject<EasyPay.ABPriceTestModel>(JsonConvert.SerializeObject(config));
+                dicConfig.TryGetValue("ab360SEMPrice_old", out object oldConfig);
+                EasyPay.UserAccountHelper.PriceModel_old = JsonConvert.DeserializeObject<EasyPay.ABPriceTestModel>(JsonConvert.SerializeObject(oldConfig));
 
             }
 
@@ -953,7 +947,7 @@ namespace DLLErrorRepairCommon.ABTest
             {
                 PathUtils.TxtFileOverwrite(ScanLocationPath, text);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }
@@ -971,7 +965,7 @@ namespace DLLErrorRepairCommon.ABTest
                 {
                     return File.ReadAllText(ScanLocationPath);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
 
 
@@ -989,7 +983,7 @@ namespace DLLErrorRepairCommon.ABTest
             {
                 PathUtils.TxtFileOverwrite(RepairLocationPath, text);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }
@@ -1005,7 +999,7 @@ namespace DLLErrorRepairCommon.ABTest
                 {
                     return File.ReadAllText(RepairLocationPath);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
 
 
@@ -1024,17 +1018,14 @@ namespace DLLErrorRepairCommon.ABTest
             try
             {
                 using HttpWebResponse respone = (HttpWebResponse)HttpWebRequest.Create(otherPrice_url).GetResponse();
-                long totalBytes = respone.ContentLength;
                 using Stream st = respone.GetResponseStream();
                 using Stream so = new FileStream(otherdynamicLocationPath, FileMode.Create);
-                long totalDownloadedByte = 0;
                 byte[] by = new byte[1024 * 20];
-                int osize = st.Read(by, 0, (int)by.Length);
+                int osize = st.Read(by, 0, by.Length);
                 while (osize > 0)
                 {
-                    totalDownloadedByte = osize + totalDownloadedByte;
                     so.Write(by, 0, osize);
-                    osize = st.Read(by, 0, (int)by.Length);
+                    osize = st.Read(by, 0, by.Length);
                 }
                 so.Close();
                 st.Close();
@@ -1056,14 +1047,14 @@ namespace DLLErrorRepairCommon.ABTest
         }
         public void OtheranalyticalPriceData(string textContent)
         {
-            Dictionary<object, object> dicTonyObj = JsonConvert.DeserializeObject<Dictionary<object, object>>(textContent);
-            if (dicTonyObj != null)
+            Dictionary<object, object> dicConfig = JsonConvert.DeserializeObject<Dictionary<object, object>>(textContent);
+            if (dicConfig != null)
             {
                 // The lookup key is the platform enum's member name, so the config must use the
                 // exact enum names.
                 var platform = AppSettings.Default.Platform.ToString();
-                dicTonyObj.TryGetValue(platform, out object IGetConfig);
-                var modelJson = JsonConvert.SerializeObject(IGetConfig);
+                dicConfig.TryGetValue(platform, out object config);
+                var modelJson = JsonConvert.SerializeObject(config);
                 // Unlike analyticalPriceData, a missing platform key serializes to "null" and is
                 // skipped here, so the previous OtherPriceModel is kept.
                 if (!string.IsNullOrEmpty(modelJson) && !"null".Equals(modelJson))

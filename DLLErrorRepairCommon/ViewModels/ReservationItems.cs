@@ -36,7 +36,7 @@ namespace DLLErrorRepairCommon.ViewModels
         }
 
         /// <summary> 所选时段的开始时间；未选时为 null </summary>
-        public DateTime? SelectedDateTime => SelectedTime == null ? (DateTime?)null : Date.Date.Add(SelectedTime.Time);
+        public DateTime? SelectedDateTime => SelectedTime == null ? null : Date.Date.Add(SelectedTime.Time);
     }
 
     /// <summary> 一个时段：已约满时不可预约 </summary>

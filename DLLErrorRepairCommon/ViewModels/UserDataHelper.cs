@@ -46,7 +46,7 @@ namespace DLLErrorRepairCommon.ViewModels
                 {
                     var entry = new Entry
                     {
-                        Expire = deleteAfterDays > 0 ? DateTime.Now.AddDays(deleteAfterDays) : (DateTime?)null,
+                        Expire = deleteAfterDays > 0 ? DateTime.Now.AddDays(deleteAfterDays) : null,
                         Value = JsonConvert.SerializeObject(value),
                     };
                     File.WriteAllText(FileOf(key), JsonConvert.SerializeObject(entry));
