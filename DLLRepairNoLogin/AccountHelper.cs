@@ -38,7 +38,7 @@ namespace DLLRepairNoLogin
                 // Only the stored string "1" reads as signed in. A missing value, "0" or anything
                 // else reads as false. The getter always reads the registry, never the
                 // isEvritraLogin field.
-                string hasLogged = GetRegistryKeyValue("IsEvritraLogin")?.ToString();;
+                string hasLogged = GetRegistryKeyValue("IsEvritraLogin")?.ToString();
                 if ("1".Equals(hasLogged))
                 {
                     return true;
@@ -172,7 +172,7 @@ namespace DLLRepairNoLogin
                     }
                     else
                     {
-                        return new DateTime(1, 1, 1);
+                        return DateTime.MinValue;
                     }
                 }
                 
@@ -408,7 +408,7 @@ namespace DLLRepairNoLogin
             UserAccount = GetCurrentAccount();
             // The device account is marked as having no membership locally, without a server
             // refresh. DeviceAccount must be non-null here.
-            DeviceAccount.VipExpired = new DateTime(1, 1, 1);
+            DeviceAccount.VipExpired = DateTime.MinValue;
             DeviceAccount.IsVip = false;
             // The setter is bypassed, so listeners and bindings are notified by hand.
             RaisePropertyChanged(nameof(isVip));
@@ -424,8 +424,7 @@ namespace DLLRepairNoLogin
 
         public object GetRegistryKeyValue(string keyName)
         {
-            object ret = Registry.GetValue(AppRegPath, keyName, null);
-            return ret;
+            return Registry.GetValue(AppRegPath, keyName, null);
         }
     }
 }

@@ -104,7 +104,7 @@ namespace Enterprise.Tests.DLLRepairNoLoginPart
                 helper.DeviceAccount = device;
                 Assert.False(helper.isVip);
                 Assert.False(helper.isForeverVip);
-                Assert.Equal(new DateTime(1, 1, 1), helper.VipExpired);
+                Assert.Equal(DateTime.MinValue, helper.VipExpired);
 
                 helper.PackageChannel = DataServicesPlatform.EvritraIntermodal;
                 Assert.True(helper.isVip);
