@@ -292,9 +292,7 @@ namespace EasyPay
         /// <returns></returns>
         private static CouponsConfig GetCouponConfig()
         {
-            string strResult = string.Empty;
-
-            strResult = EasyPay.Utils.HttpHelp.GetHtmlContent(ActivityHelp.QiNiuYun_Coupon_EvritraIntermodal_V5_0);
+            string strResult = EasyPay.Utils.HttpHelp.GetHtmlContent(ActivityHelp.QiNiuYun_Coupon_EvritraIntermodal_V5_0);
 
             CouponsConfig couponsConfig;
 

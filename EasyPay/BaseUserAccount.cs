@@ -292,7 +292,7 @@ namespace EasyPay
         /// <summary>
         /// 显示登录界面
         /// </summary>
-        public async void ShowLoginView(string purchaseSource1)
+        public async void ShowLoginView(string purchaseSource)
         {
             if (UserAccountHelper.IsEvritraLYMode)
             {
@@ -309,14 +309,14 @@ namespace EasyPay
                         await UserAccountHelper.DefaultAccount.LYAutoLoginAsync(false, false);
                         if (UserAccountHelper.DefaultAccount.User != null)
                         {
-                            Messenger.Default.Send<string>(1.ToString(), "LoginStatue");
+                            Messenger.Default.Send<string>("1", "LoginStatue");
                         }
                         else
                         {
-                            Messenger.Default.Send<string>((-1).ToString(), "LoginStatue");
+                            Messenger.Default.Send<string>("-1", "LoginStatue");
                         }
                     }
-                    catch (Exception e)
+                    catch (Exception)
                     {
                         throw;
                     }
@@ -327,13 +327,13 @@ namespace EasyPay
                 await Dialog.Show<View.UserInfo>(WindowKey).GetResultAsync<bool>();
             }
 
-            PurchaseSource = purchaseSource1;
+            PurchaseSource = purchaseSource;
         }
 
         /// <summary>
         /// 显示购买视图
         /// </summary>
-        public void ShowPurchaseView(string purchaseSource1, bool isRenewal, string purchaseContent, string SuperWindow = "MainWindow", bool isShow618ActivityView = false)
+        public void ShowPurchaseView(string purchaseSource, bool isRenewal, string purchaseContent, string SuperWindow = "MainWindow", bool isShow618ActivityView = false)
         {
             if (IsHasShowVip)
             {
@@ -343,7 +343,7 @@ namespace EasyPay
             }
             else
             {
-                PurchaseSource = purchaseSource1;
+                PurchaseSource = purchaseSource;
                 PurchaseContent = purchaseContent;
                 IsRenewal = isRenewal;
                 IsHasShowVip = true;
@@ -402,8 +402,7 @@ namespace EasyPay
 
             if (Privileges.Count() != 0)
             {
-                var tmp = Privileges.OrderByDescending(v => v.DigitalPrice);
-                Privileges = tmp.ToArray();
+                Privileges = Privileges.OrderByDescending(v => v.DigitalPrice).ToArray();
             }
         }
 

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
+using TorlaVex.Common.Enums;
 using Windows.Services.Store;
 using Windows.System;
 
@@ -78,20 +79,20 @@ namespace EasyPay
                         var unitType = skuS["RecurrencePolicy"].GetObject()["Duration"].GetObject()["UnitType"].GetString();
                         if (unitType == "Year")
                         {
-                            type = 12;
+                            type = ProductVipType.Year;
                         }
                         else if (unitType == "Month")
                         {
-                            type = 1;
+                            type = ProductVipType.Month;
                         }
                         else if (unitType == "Quarter")
                         {
-                            type = 3;
+                            type = ProductVipType.Quarter;
                         }
                     }
                     else
                     {
-                        type = 13;
+                        type = ProductVipType.ForeverVIP;
                     }
                     var privilege = new PrivilegeItem
                     {

@@ -97,7 +97,7 @@ namespace EasyPay.ViewModel
                         UserAccountHelper.DefaultAccount.UserLogoutAsync();
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     
                 }

@@ -11,6 +11,7 @@ using GalaSoft.MvvmLight.Messaging;
 using HandyControl.Controls;
 using HandyControl.Tools.Extension;
 using TorlaVex.Common;
+using TorlaVex.Common.Enums;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -240,11 +241,11 @@ namespace EasyPay.ViewModel
         public string ProductName => SelectedPurchaseItem is not null ? SelectedPurchaseItem.VIPType switch
         {
             0 => "一个月会员",
-            3 => "季度会员",
-            12 => "年度会员",
-            13 => "永久会员",
+            ProductVipType.Quarter => "季度会员",
+            ProductVipType.Year => "年度会员",
+            ProductVipType.ForeverVIP => "永久会员",
             36 => "三年会员",
-            24 => "两年会员",
+            ProductVipType.TwoYear => "两年会员",
             _ => "超值会员"
         } : "超值会员";
 
@@ -448,7 +449,7 @@ namespace EasyPay.ViewModel
                     // The week-VIP dialog is hosted in the account's WindowKey, or in "MainWindow"
                     // when that key is empty.
                     string windowKey = "MainWindow";
-                    var baseUserAccount = (BaseUserAccount)UserAccountHelper.DefaultAccount;
+                    var baseUserAccount = UserAccountHelper.DefaultAccount;
                     if (!string.IsNullOrEmpty(baseUserAccount.WindowKey))
                     {
                         windowKey = baseUserAccount.WindowKey;
@@ -481,7 +482,7 @@ namespace EasyPay.ViewModel
                 else
                 {
                     isLoginSuccess = await Dialog
-                                           .Show<UserLogin>((UserAccountHelper.DefaultAccount as BaseUserAccount).WindowKey)
+                                           .Show<UserLogin>(UserAccountHelper.DefaultAccount.WindowKey)
                                            .Initialize<UserLoginViewModel>(v =>
                                            {
                                            })
@@ -686,7 +687,7 @@ namespace EasyPay.ViewModel
                 // string, and the key must match StoreID as well. The amount is sent in cents, so
                 // 199 becomes 19900.
                 var currentPurchaseItem = UserAccountHelper.DefaultAccount.Privileges.FirstOrDefault(v => v.Price == purchaseItem.Price.TrimStart('¥') && v.Key == purchaseItem.StoreID);
-                (UserAccountHelper.DefaultAccount as BaseUserAccount).NotifyPurchased((int)((decimal)currentPurchaseItem.DigitalPrice * 100), "CNY", currentPurchaseItem.VIPType.GetValueOrDefault(), PayChannel, PurchaseOrder, true);
+                UserAccountHelper.DefaultAccount.NotifyPurchased((int)((decimal)currentPurchaseItem.DigitalPrice * 100), "CNY", currentPurchaseItem.VIPType.GetValueOrDefault(), PayChannel, PurchaseOrder, true);
             }
         }
 

@@ -331,14 +331,14 @@ namespace EasyPay.ViewModel
                         // Used when the override model, or its field, is missing or empty.
                         OriginalPrice = "169";
                     }
-                    string b = UserAccountHelper.OtherPriceModel?.retain?.discount;
-                    if (string.IsNullOrEmpty(b))
+                    string retainDiscount = UserAccountHelper.OtherPriceModel?.retain?.discount;
+                    if (string.IsNullOrEmpty(retainDiscount))
                     {
-                        b = "10";
+                        retainDiscount = "10";
                     }
                     // Three dash-separated fields, e.g. "169-10-50". A negative difference adds a
                     // second dash, e.g. "169-10--20".
-                    BottomPrice = string.Format("{0}-{1}-{2}", OriginalPrice, b, DiscountsAgain);
+                    BottomPrice = string.Format("{0}-{1}-{2}", OriginalPrice, retainDiscount, DiscountsAgain);
                 }
                 UserAccountHelper.DefaultAccount.AgainToPriceSort();
                 // Must run before GetLoginMessage, because PriceSelectionChange does nothing while
@@ -358,7 +358,7 @@ namespace EasyPay.ViewModel
             {
                 discount = "100",
                 price = item.Price,
-                orginPrice = 199.ToString(),
+                orginPrice = "199",
             };
         }
 
@@ -539,8 +539,7 @@ namespace EasyPay.ViewModel
         {
             // Throws if SelectedPurchaseItem is null; the catch in LyPayAction absorbs it.
             var item = SelectedPurchaseItem.OriginalPrivilegeItem;
-            var thiscommodity = LyPayHelp.TransPrivilegeItem(item);
-            return thiscommodity;
+            return LyPayHelp.TransPrivilegeItem(item);
         }
 
         /// <summary>
@@ -584,15 +583,15 @@ namespace EasyPay.ViewModel
             if (paySuccess)
             {
                 DLLRepairNoLogin.AccountHelper.Instance.RefreshAllVip();
-                BaseUserAccount thissuset = UserAccountHelper.DefaultAccount as BaseUserAccount;
+                BaseUserAccount account = UserAccountHelper.DefaultAccount;
                 if (privilegeItem.Category == PrivilegeCategory.SVIP)
                 {
                     //续费
-                    thissuset.PurchaseContent = "4";
+                    account.PurchaseContent = "4";
                 }
                 // The amount is reported in hundredths, e.g. DiscountPrice 99.5 becomes 9950. The
                 // int cast truncates rather than rounds.
-                thissuset.NotifyPurchased((int)(privilegeItem.DiscountPrice * 100), "CNY", EasyPay.Tool.LyPayHelp.PrivilegeItemTransLYItem(privilegeItem), UserAccountHelper.CurrentPlatform.ToString(), orderNo, true);
+                account.NotifyPurchased((int)(privilegeItem.DiscountPrice * 100), "CNY", EasyPay.Tool.LyPayHelp.PrivilegeItemTransLYItem(privilegeItem), UserAccountHelper.CurrentPlatform.ToString(), orderNo, true);
                 Close(true);
             }
         }
@@ -652,7 +651,7 @@ namespace EasyPay.ViewModel
                         }
                         else
                         {
-                            if ((int)loginType == 0)
+                            if (loginType == LoginType.EvritraLY)
                             {
                                 QRCode = QRCodeHelper.GetWechatAliCode(result.PayResult.SuccessMessage, 5, 4);//微信ali都显示同样的界面
                             }
@@ -688,7 +687,7 @@ namespace EasyPay.ViewModel
                             }
                             else
                             {
-                                if ((int)loginType == 0)
+                                if (loginType == LoginType.EvritraLY)
                                 {
                                     QRCode = QRCodeHelper.GetWechatAliCode(resultObj.SuccessMessage, 5, 4);//微信ali都显示同样的界面
                                 }
@@ -737,16 +736,16 @@ namespace EasyPay.ViewModel
                             await TorlaVex.Account.AccountManager.Instance.RefreshCurrentAccount();
                             if (!string.IsNullOrEmpty(e.OrderContext.OrderRequest.OrderId))
                             {
-                                var thissus = NationUserAccount.QRCodes.FirstOrDefault(x => x.PayResult.PurchaseOrder == e.OrderContext.OrderRequest.OrderId);
+                                var qrCode = NationUserAccount.QRCodes.FirstOrDefault(x => x.PayResult.PurchaseOrder == e.OrderContext.OrderRequest.OrderId);
                                 // An entry that is not found gives null, not false, so nothing is
                                 // reported for an unknown order.
-                                if (thissus?.IsReported == false)
+                                if (qrCode?.IsReported == false)
                                 {
-                                    (UserAccountHelper.DefaultAccount as BaseUserAccount).NotifyPurchased((int)e.OrderContext.OrderRequest.Amount,
+                                    UserAccountHelper.DefaultAccount.NotifyPurchased((int)e.OrderContext.OrderRequest.Amount,
                                              "CNY",
-                                             thissus.PurchaseItem.VIPType.Value,
+                                             qrCode.PurchaseItem.VIPType.Value,
                                              "QH360LY", e.OrderContext.OrderRequest.OrderId, true);
-                                    thissus.IsReported = true;
+                                    qrCode.IsReported = true;
                                 }
                             }
                             Result = true;
@@ -767,10 +766,10 @@ namespace EasyPay.ViewModel
                     //1秒进行一次轮询
 
                     await Task.Delay(TimeSpan.FromSeconds(1));
-                    var rs = NationUserAccount.QRCodes.FirstOrDefault(x => x.PayResult.PurchaseOrder == tradeNo);
+                    var qrCode = NationUserAccount.QRCodes.FirstOrDefault(x => x.PayResult.PurchaseOrder == tradeNo);
                     // Another callback or polling loop has already reported this order, so close
                     // with a true result.
-                    if (rs?.IsReported == true)
+                    if (qrCode?.IsReported == true)
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
@@ -790,12 +789,12 @@ namespace EasyPay.ViewModel
                         {
                             if (double.TryParse(item.RealPrice, out _) && !string.IsNullOrEmpty(tradeNo))
                             {
-                                var thissus = NationUserAccount.QRCodes.FirstOrDefault(x => x.PayResult.PurchaseOrder == tradeNo);
-                                if (thissus?.IsReported == false)
+                                var paidQrCode = NationUserAccount.QRCodes.FirstOrDefault(x => x.PayResult.PurchaseOrder == tradeNo);
+                                if (paidQrCode?.IsReported == false)
                                 {
                                     // Marking the entry lets any other loop polling the same order
                                     // close on its next pass instead of handling it again.
-                                    thissus.IsReported = true;
+                                    paidQrCode.IsReported = true;
                                     CancelEventRegistration();
                                 }
                             }

@@ -99,7 +99,7 @@ namespace EasyPay.ViewModel
                     }
                 }).Start();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
         }
@@ -346,7 +346,7 @@ namespace EasyPay.ViewModel
                     CheckPromotionStatus();
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
         }
@@ -370,7 +370,7 @@ namespace EasyPay.ViewModel
                 }
                 this.CloseAction.Invoke();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
         }

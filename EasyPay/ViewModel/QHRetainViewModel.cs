@@ -489,7 +489,7 @@ namespace EasyPay.ViewModel
                             // order is reported once even when both see the payment.
                             if ( !qrCodeModel.IsReported)
                             {
-                                ((BaseUserAccount)UserAccountHelper.DefaultAccount).NotifyPurchased(
+                                UserAccountHelper.DefaultAccount.NotifyPurchased(
                                     (int)e.OrderContext.OrderRequest.Amount,
                                     "CNY",
                                     (int)qrCodeModel.PurchaseItem.VIPType,
@@ -546,7 +546,7 @@ namespace EasyPay.ViewModel
                                                 x.PayResult.PurchaseOrder == tradeNo);
                                         if (!codeModel.IsReported)
                                         {
-                                            var account = (BaseUserAccount)UserAccountHelper.DefaultAccount;
+                                            var account = UserAccountHelper.DefaultAccount;
                                             // Yuan to fen: RealPrice "19.9" reports 1990.
                                             account.NotifyPurchased((int)((decimal)RealPrice * 100), "CNY",
                                                 (int)item.VIPType, "QH360LY", tradeNo, true);

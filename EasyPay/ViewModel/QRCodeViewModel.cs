@@ -75,7 +75,7 @@ namespace EasyPay.ViewModel
             // This needs a signed-in User both before and after the refresh.
             string oldExpireDate = UserAccountHelper.DefaultAccount.User.ExpiredDate;
             await UserAccountHelper.DefaultAccount.ThirdPartAutoLoginAsync(false);
-            var userAccount = (BaseUserAccount)UserAccountHelper.DefaultAccount;
+            var userAccount = UserAccountHelper.DefaultAccount;
             string expireDate = UserAccountHelper.DefaultAccount.User.ExpiredDate;
 
             // This counts as a purchase only if the new expiry sorts after the old one as a

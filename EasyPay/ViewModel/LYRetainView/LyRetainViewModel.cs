@@ -244,13 +244,12 @@ namespace EasyPay.ViewModel.LYRetainView
         /// </summary>
         public ABPriceModel ComSetPriceModel()
         {
-            ABPriceModel priceModel = new ABPriceModel()
+            return new ABPriceModel()
             {
-                discount = 100.ToString(),
-                price = 64.ToString(),
-                orginPrice = 199.ToString()
+                discount = "100",
+                price = "64",
+                orginPrice = "199"
             };
-            return priceModel;
         }
 
         /// <summary>
@@ -429,7 +428,7 @@ namespace EasyPay.ViewModel.LYRetainView
                     SetPayQRCodeByLyDeviceId(ConvertGoogitemToPrivilegeItem(), DLLRepairNoLogin.AccountHelper.Instance.DeviceAccount.Id, DLLRepairNoLogin.AccountHelper.Instance.DeviceAccount.Token);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }
@@ -480,7 +479,7 @@ namespace EasyPay.ViewModel.LYRetainView
             if (paySuccess)
             {
                 DLLRepairNoLogin.AccountHelper.Instance.RefreshAllVip();
-                var local_account = UserAccountHelper.DefaultAccount as BaseUserAccount;
+                var local_account = UserAccountHelper.DefaultAccount;
                 // AI-category items set PurchaseContent to "4" before the report, so the report
                 // goes out with that value.
                 if (privilegeItem.Category == TorlaVex.Common.Enums.PrivilegeCategory.AI) local_account.PurchaseContent = "4";
@@ -610,12 +609,12 @@ namespace EasyPay.ViewModel.LYRetainView
                             {
                                 if (double.TryParse(item.RealPrice, out double result) && !string.IsNullOrEmpty(tradeNo))
                                 {
-                                    var isRepo = NationUserAccount.QRCodes.FirstOrDefault(x => x.PayResult.PurchaseOrder == tradeNo);
+                                    var qrCode = NationUserAccount.QRCodes.FirstOrDefault(x => x.PayResult.PurchaseOrder == tradeNo);
                                     // Marks the order as reported once, so any other poller for it
                                     // closes through the branch above instead of reporting again.
-                                    if (!isRepo.IsReported)
+                                    if (!qrCode.IsReported)
                                     {
-                                        isRepo.IsReported = true;
+                                        qrCode.IsReported = true;
                                         CancelEventRegistration();
                                     }
                                 }
