@@ -22,7 +22,7 @@ namespace TorlaVex.ServerCommunicate
         {
             // Unlike the other two entry points, this one has no try/catch, so a missing or
             // mismatched library throws to the caller instead of returning 0.
-            if (Environment.Is64BitProcess == true)
+            if (Environment.Is64BitProcess)
             {
                 // outbuffer should have a capacity of at least bufLen, since the native side may
                 // write up to bufLen characters into it.
@@ -58,7 +58,7 @@ namespace TorlaVex.ServerCommunicate
             {
                 // A 64-bit process cannot load a 32-bit DLL, and the reverse, so the bitness of
                 // the running process picks the library folder.
-                if (Environment.Is64BitProcess == true)
+                if (Environment.Is64BitProcess)
                 {
                     // The native export takes mutable buffers, so the key and request strings are
                     // copied into new StringBuilders. A null string appends nothing and gives an
@@ -81,7 +81,7 @@ namespace TorlaVex.ServerCommunicate
                 }
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // Any managed exception ends here as 0, including DllNotFoundException,
                 // BadImageFormatException or EntryPointNotFoundException from loading the library,
@@ -100,7 +100,7 @@ namespace TorlaVex.ServerCommunicate
         {
             try
             {
-                if (Environment.Is64BitProcess == true)
+                if (Environment.Is64BitProcess)
                 {
                     // payStatus_callback must stay referenced by the caller for as long as the
                     // native side may call it, or the garbage collector can collect the delegate
@@ -123,7 +123,7 @@ namespace TorlaVex.ServerCommunicate
                 }
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // Failures are reported as 0 in the same way as in LYSDK_Pay.
                 return 0;

@@ -349,10 +349,10 @@ namespace TorlaVex.ServerCommunicate
             // If a code for the same account and function was issued less than 10 minutes ago, it
             // is returned instead of creating a new order. A repeat call within that window
             // therefore gets the same trade number.
-            var cashCache = GetFromCache(accountId, functionId, AccountCategory.Evritra);
-            if (cashCache != null)
+            var cacheData = GetFromCache(accountId, functionId, AccountCategory.Evritra);
+            if (cacheData != null)
             {
-                return cashCache;
+                return cacheData;
             }
 
             var request = new RestRequest(CreatePaymentUrl);
@@ -1050,7 +1050,7 @@ namespace TorlaVex.ServerCommunicate
             var request = new RestRequest(WxOfficialAccountScanStatusUrl, Method.POST, DataFormat.Json);
 
             request.AddJsonBody(signData);
-            var response = restClient.Post(request);
+            restClient.Post(request);
 
             var result = restClient.Post<WxOfficialQrcodeStatusJsonModel>(request);
 

@@ -156,8 +156,8 @@ namespace TorlaVex.ServerCommunicate.CommonModel
             JObject jobj = JObject.Parse(resp.Content);
             if ("success".Equals((string)jobj["message"], System.StringComparison.OrdinalIgnoreCase))
             {
-                var b = (int)jobj["data"]["payStatus"] == 1;
-                TradeStatus = b ? TradeStatus.Success : TradeStatus.NotPay;
+                var paid = (int)jobj["data"]["payStatus"] == 1;
+                TradeStatus = paid ? TradeStatus.Success : TradeStatus.NotPay;
             }
         }
         #endregion

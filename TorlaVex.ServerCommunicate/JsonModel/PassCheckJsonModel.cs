@@ -48,7 +48,6 @@ namespace TorlaVex.ServerCommunicate.JsonModel
         {
             dynamic result = new ExpandoObject();
             dynamic model = new ExpandoObject();
-            model = new ExpandoObject();
             model.app_id = ServerCommunicateManager.ALILogin_WebURL_Arg_APPID;
             model.timestamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             model.method = "alipay.trade.query";

@@ -40,19 +40,18 @@ namespace TorlaVex.ServerCommunicate.Utility
             prestr = prestr + "secret=" + appSecret;
             using (var md5 = System.Security.Cryptography.MD5.Create())
             {
-                string s = BitConverter.ToString(md5.ComputeHash(Encoding.GetEncoding(charset).GetBytes(prestr))).Replace("-", "").ToUpper();
-                return s;
+                return BitConverter.ToString(md5.ComputeHash(Encoding.GetEncoding(charset).GetBytes(prestr))).Replace("-", "").ToUpper();
             }
         }
 
 
         public static string Sign(string contentForSign, string privateKey)
         {
-            var rsaVersion3 = new System.Security.Cryptography.RSACryptoServiceProvider();
+            var rsa = new System.Security.Cryptography.RSACryptoServiceProvider();
             var pemContent = RSAPrivateKeyJava2DotNet(privateKey);
-            rsaVersion3.FromXmlString(pemContent);
+            rsa.FromXmlString(pemContent);
             var dataBytes = System.Text.Encoding.UTF8.GetBytes(contentForSign);
-            var signatureBytes = rsaVersion3.SignData(dataBytes, System.Security.Cryptography.HashAlgorithmName.SHA256, System.Security.Cryptography.RSASignaturePadding.Pkcs1);
+            var signatureBytes = rsa.SignData(dataBytes, System.Security.Cryptography.HashAlgorithmName.SHA256, System.Security.Cryptography.RSASignaturePadding.Pkcs1);
             return Convert.ToBase64String(signatureBytes);
         }
 
