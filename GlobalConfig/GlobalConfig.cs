@@ -18,15 +18,15 @@ namespace GlobalConfig
 
         private const string _configFileName = "PDFConverterConfig.ini";
 
-        private static readonly string _configDic;
+        private static readonly string _configDirectory;
         private static readonly string _configFilePath;
 
         static GlobalConfig()
         {
             // The folder sits under the roaming application-data folder, so each Windows user
             // keeps separate settings.
-            _configDic = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\PDFConvert";
-            _configFilePath = Path.Combine(_configDic, _configFileName);
+            _configDirectory = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\PDFConvert";
+            _configFilePath = Path.Combine(_configDirectory, _configFileName);
             try
             {
                 PDFConverterConfig = new ConfigurationBuilder<IPDFConverterConfig>()
