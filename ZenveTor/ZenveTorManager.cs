@@ -51,12 +51,12 @@ namespace ZenveTor
                  {
                      DateTime repTime = EnvironmentHelper.GetBeijingTimeNow.Date;
                      //心跳数据
-                     float q = 1.1f;
-                     int v = 1;
+                     float factor = 1.1f;
+                     int exponent = 1;
                      while (true)
                      {
                          ReportTracking("Health");
-                         int sleepTime = (int)(Math.Pow(q, ++v) * 1000);
+                         int sleepTime = (int)(Math.Pow(factor, ++exponent) * 1000);
 
                          //确保直到第二天零点后才开始统计
                          DateTime nextTime = EnvironmentHelper.GetBeijingTimeNow.AddMilliseconds(sleepTime);
@@ -74,7 +74,7 @@ namespace ZenveTor
                          if (EnvironmentHelper.GetBeijingTimeNow.Date > repTime)
                          {
                              repTime = EnvironmentHelper.GetBeijingTimeNow.Date;
-                             v = 1;
+                             exponent = 1;
                          }
                      }
                  }, TaskCreationOptions.LongRunning).Start();

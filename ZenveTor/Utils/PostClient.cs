@@ -108,7 +108,7 @@ namespace ZenveTor.Utils
                     // FirstSend failures are stored.
                     if (obj.EventName == "page_event")
                     {
-                        var param = (obj.EventParam as PageEventParamModel);
+                        var param = obj.EventParam as PageEventParamModel;
                         if (param != null && param.PageURL == "Health")
                         {
                             msgKind = MsgKind.Health;
@@ -140,7 +140,7 @@ namespace ZenveTor.Utils
                 // branch. A null EventParam throws here and the exception is swallowed.
                 if (obj.EventParam.GetType() == typeof(PageEventParamModel))
                 {
-                    var param = (obj.EventParam as PageEventParamModel);
+                    var param = obj.EventParam as PageEventParamModel;
                     if (param != null)
                     {
                         if (!string.IsNullOrEmpty(param.PageURL) && param.PageURL.Equals("Health"))
@@ -148,9 +148,9 @@ namespace ZenveTor.Utils
                             return;  //不统计健康心跳页面
                         }
 
-                        var Location = param.Location;
+                        var location = param.Location;
                         var eventName = param.ActionType;
-                        var objParam = BelviLixParamFactory.Instance.GetButton_Click_CustomEventProperty(Location, eventName, param.Statue);
+                        var objParam = BelviLixParamFactory.Instance.GetButton_Click_CustomEventProperty(location, eventName, param.Statue);
                         FunctionSendPost(objParam);
                     }
                 }
@@ -158,9 +158,9 @@ namespace ZenveTor.Utils
                 if (obj.EventParam.GetType() == typeof(PurchaseVipEventParamModel))
                 {
                     // App-launch events that carry a purchase model are not mirrored.
-                    if (!("应用启动").Equals(obj.EventName))
+                    if (!"应用启动".Equals(obj.EventName))
                     {
-                        var param = (obj.EventParam as PurchaseVipEventParamModel);
+                        var param = obj.EventParam as PurchaseVipEventParamModel;
                         if (param != null)
                         {
                             var action = param.VipSource;//购买VIP场景
@@ -189,7 +189,7 @@ namespace ZenveTor.Utils
                     var msgKind = MsgKind.FirstSend;
                     if (obj.EventName == "page_event")
                     {
-                        var param = (obj.EventParam as PageEventParamModel);
+                        var param = obj.EventParam as PageEventParamModel;
                         if (param != null && param.PageURL == "Health")
                         {
                             msgKind = MsgKind.Health;
@@ -295,14 +295,14 @@ namespace ZenveTor.Utils
                 // Built as a dictionary so the extra user fields from UserAngle can be merged into
                 // UserInfo before serializing.
                 var dict = msg.ObjectToMap(false);
-                var bcd = BelviLixParamFactory.UserAngle;
+                var userAngle = BelviLixParamFactory.UserAngle;
 
-                dict.TryGetValue("UserInfo", out var d1);
+                dict.TryGetValue("UserInfo", out var userInfo);
                 // Round-trips through JSON to turn UserInfo into a plain dictionary that AddRange
                 // can extend.
-                var d2 = JsonConvert.DeserializeObject<Dictionary<string,object>>(JsonConvert.SerializeObject(d1));
-                d2.AddRange(bcd);
-                dict["UserInfo"] = d2;
+                var userInfoMap = JsonConvert.DeserializeObject<Dictionary<string,object>>(JsonConvert.SerializeObject(userInfo));
+                userInfoMap.AddRange(userAngle);
+                dict["UserInfo"] = userInfoMap;
 
                 dict.ChangeDicKey();
 
@@ -345,7 +345,7 @@ namespace ZenveTor.Utils
             }
             else
             {
-                return Compress(Encoding.UTF8.GetBytes(rawString.ToString()));
+                return Compress(Encoding.UTF8.GetBytes(rawString));
             }
         }
 
@@ -372,10 +372,10 @@ namespace ZenveTor.Utils
         {
             try
             {
-                var uptaTime = DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss");
+                var updateTime = DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss");
                 Dictionary<string, string> dicObj = new Dictionary<string, string>()
                 {
-                    { "last_update",uptaTime }
+                    { "last_update",updateTime }
                 };
 
                 // Remove followed by Add replaces the value whether or not the key already exists.

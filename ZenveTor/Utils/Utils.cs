@@ -68,8 +68,7 @@ namespace ZenveTor.Utils
         public static string GetRootFolder()
         {
             // Resolves to %APPDATA%\PDFConvert for the current user.
-            string parPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\" + AppName;
-            return parPath;
+            return Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\" + AppName;
         }
 
         public static void TxtFileOverwrite(string filePath, string txtConteng)
