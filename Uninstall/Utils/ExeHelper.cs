@@ -42,9 +42,9 @@ namespace Uninstall.Utils
                 var exeFileName = Path.GetFileName(currentPath);
                 if (!currentPath.StartsWith(tempDirectory, StringComparison.OrdinalIgnoreCase))
                 {
-                    var subDireectory = Path.Combine(tempDirectory, Guid.NewGuid().ToString());//要添加子目录，否则会检测到当前exe尚在使用导致无法删除
-                    Directory.CreateDirectory(subDireectory);
-                    var exePath = Path.Combine(subDireectory, exeFileName);
+                    var subDirectory = Path.Combine(tempDirectory, Guid.NewGuid().ToString());//要添加子目录，否则会检测到当前exe尚在使用导致无法删除
+                    Directory.CreateDirectory(subDirectory);
+                    var exePath = Path.Combine(subDirectory, exeFileName);
                     File.Copy(currentPath, exePath, true);
 
                     //需要告诉当前程序所在的目录

@@ -126,13 +126,13 @@ namespace Uninstall.Utils
         {
             try
             {              
-                var RoleString = "a";
+                var roleString = "a";
                 var filepath = CreatUserRoleFilePath("uninstallerRole.txt", "ABTestRoleFile");
                 if (File.Exists(filepath))
                 {
-                    RoleString = File.ReadAllText(filepath);
+                    roleString = File.ReadAllText(filepath);
                 }
-                if (!string.IsNullOrEmpty(RoleString) && RoleString.Equals("b"))
+                if (!string.IsNullOrEmpty(roleString) && roleString.Equals("b"))
                 {
                     return true;
                 }
@@ -177,7 +177,7 @@ namespace Uninstall.Utils
         {
             try
             {
-                var o = Microsoft.Win32.Registry.GetValue(AppRegPath, "user_info", null);
+                var o = Registry.GetValue(AppRegPath, "user_info", null);
                 UserInfo info = JsonConvert.DeserializeObject<UserInfo>(DecryptDES((string)o));
                 if (info != null)
                 {

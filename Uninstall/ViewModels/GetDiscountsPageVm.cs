@@ -37,7 +37,7 @@ namespace Uninstall.ViewModels
         DispatcherTimer _claimedCountTimer;
         public GetDiscountsPageVm() : base()
         {
-            ClaimedCount = TempConfig.Instance.ClaimedCount + (new Random()).Next(10, 200);
+            ClaimedCount = TempConfig.Instance.ClaimedCount + new Random().Next(10, 200);
             TempConfig.Instance.ClaimedCount = ClaimedCount;
             StartClaimedCountTimer();
         }
