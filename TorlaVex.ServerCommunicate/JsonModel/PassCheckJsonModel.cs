@@ -91,17 +91,17 @@ namespace TorlaVex.ServerCommunicate.JsonModel
         public static string GetMD5WithString(string source)
         {
             MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
-            byte[] sor = Encoding.UTF8.GetBytes(source);
-            byte[] result = md5.ComputeHash(sor);
+            byte[] bytes = Encoding.UTF8.GetBytes(source);
+            byte[] result = md5.ComputeHash(bytes);
             md5.Clear();
-            string strbuilder = string.Empty;
+            string resultMd5 = string.Empty;
             for (int i = 0; i < result.Length; i++)
             {
-                strbuilder += Convert.ToString(result[i], 16).PadLeft(2, '0');
+                resultMd5 += Convert.ToString(result[i], 16).PadLeft(2, '0');
             }
 
-            strbuilder = strbuilder.PadLeft(32, '0');
-            return strbuilder;
+            resultMd5 = resultMd5.PadLeft(32, '0');
+            return resultMd5;
         }
 
         /// <summary>
