@@ -20,7 +20,7 @@ namespace EasyPay.View
             {
                 // This is set after InitializeComponent, so on AWSChina it replaces the label text
                 // set in XAML.
-                textBlock1.Text = "未登录";
+                titleTextBlock.Text = "未登录";
             }
         }
 

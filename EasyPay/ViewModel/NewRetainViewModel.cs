@@ -377,11 +377,11 @@ namespace EasyPay.ViewModel
                 item.DigitalPrice = digitalPrice;
                 SelectedPrivilegeItem = item;
 
-                ABPriceModel ss = ComSetPriceModel(item);
-                // ss.price is the string just normalised, so this parse gives back the same
+                ABPriceModel priceModel = ComSetPriceModel(item);
+                // priceModel.price is the string just normalised, so this parse gives back the same
                 // number.
-                digitalPrice = double.Parse(ss.price);
-                item.Price = ss.price;
+                digitalPrice = double.Parse(priceModel.price);
+                item.Price = priceModel.price;
                 item.DigitalPrice = digitalPrice;
 
                 SelectedPrivilegeItem.OriginalPrice = item.OriginalPrice;//最终都以item.OriginalPrice为准所以添加这一句
